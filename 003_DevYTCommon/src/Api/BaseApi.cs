@@ -1,0 +1,64 @@
+using Dev.Common.Models;
+using Newtonsoft.Json;
+using System;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace Dev.YT.Common.Api
+{
+    public static class BaseApi
+    {
+        #region 基本方法
+        private static async Task<string> Post(string url, string postData)
+        {
+            var client = new HttpClient
+            {
+                Timeout = TimeSpan.FromSeconds(20)
+            };
+            var response = await client.PostAsync(url, new StringContent(postData ?? "", Encoding.UTF8, "application/json"));
+            if (response.IsSuccessStatusCode)
+            {
+                var result = await response.Content.ReadAsStringAsync();
+                return result;
+            }
+            return null;
+        }
+        private static async Task<string> Get(string url)
+        {
+            var client = new HttpClient
+            {
+                Timeout = TimeSpan.FromSeconds(20)
+            };
+            var response = await client.GetAsync(url);
+            if (response.IsSuccessStatusCode)
+            {
+                var result = await response.Content.ReadAsStringAsync();
+                return result;
+            }
+            return null;
+        }
+        public static async Task<ApiResult<T>> Request<T>(string controller, string action, string postData = null, bool isPost = true, string apiUrl = Constant.ApiBaseUrl)
+        {
+            string json;
+            if (isPost)
+            {
+                json = await Post(apiUrl + "api/" + controller + "/" + action, postData);
+            }
+            else
+            {
+                json = await Get(apiUrl + "api/" + controller + "/" + action);
+            }
+            if (string.IsNullOrEmpty(json))
+            {
+                return new ApiResult<T>(false, -1, "服务器无响应", default(T));
+            }
+            return JsonConvert.DeserializeObject<ApiResult<T>>(json);
+        }
+        public static async Task<ApiResult> Request(string controller, string action, string postData, bool isPost = true, string apiUrl = Constant.ApiBaseUrl)
+        {
+            return await Request<object>(controller, action, postData, isPost, apiUrl);
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,21 @@
+using System;
+using System.Globalization;
+using Xamarin.Forms;
+
+namespace Dev.YT.YTDiary.Converters
+{
+    class BooleanToStringConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            // The parameter is "textIfTrue:textIfFalse". Any text after a second colon is dropped.
+            var test = (parameter as string).Split(':');
+            return (bool)value ? test[0] : test[1];
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}

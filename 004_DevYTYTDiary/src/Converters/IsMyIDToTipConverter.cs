@@ -1,0 +1,35 @@
+using Dev.YT.Common;
+using System;
+using System.Globalization;
+using Xamarin.Forms;
+
+namespace Dev.YT.YTDiary.Converters
+{
+    class IsMyIDToTipConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            var nul = parameter as string;
+            // The parameter "mine:others" is split at the first colon, so it must contain one. The
+            // others part may itself contain colons.
+            var splot = nul.IndexOf(':');
+            // A user must be logged in. An empty side of the parameter yields an empty string.
+            if ((int)value == UserHelper.LogInUser.ID)
+            {
+                if (splot == 0) return string.Empty;
+                else return nul.Substring(0, splot);
+            }
+            else
+            {
+                if (splot == nul.Length - 1)
+                    return string.Empty;
+                else return nul.Substring(splot + 1, nul.Length - splot - 1);
+            }
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}
