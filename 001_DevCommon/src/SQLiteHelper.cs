@@ -6,7 +6,7 @@ namespace Dev.Common
 {
     public class SQLiteHelper<T> : SQLiteConnection
     {
-        public SQLiteHelper(string databasePath, bool storeDateTimeAsTicks = true, Object key = null) : base(databasePath, storeDateTimeAsTicks, key)
+        public SQLiteHelper(string databasePath, bool storeDateTimeAsTicks = true, Object key = null) : base(new SQLiteConnectionString(databasePath, storeDateTimeAsTicks, key))
         {
             var attributes = Attribute.GetCustomAttributes(typeof(SQLiteItemAttribute));
             if (attributes == null || attributes.Length == 0)

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading.Tasks;
+using Aes = Dev.Common.Cryptography.Aes;
 
 namespace Dev.YT.Common.Api
 {
@@ -18,11 +19,11 @@ namespace Dev.YT.Common.Api
             if (!result.Success) return null;
             try
             {
-                return Encoding.UTF8.GetString(Aes.Byte2Byte(Convert.FromBase64String(result.Value), OperationType.De, PaddingMode.PKCS7));
+                return Encoding.UTF8.GetString(Aes.Byte2Byte(Convert.FromBase64String(result.Value), OperationType.Decrypt, PaddingMode.PKCS7));
             }
             catch (CryptographicException)
             {
-                return Encoding.UTF8.GetString(Aes.Byte2Byte(Convert.FromBase64String(result.Value), OperationType.De, PaddingMode.Zeros)).TrimEnd('\0');
+                return Encoding.UTF8.GetString(Aes.Byte2Byte(Convert.FromBase64String(result.Value), OperationType.Decrypt, PaddingMode.Zeros)).TrimEnd('\0');
             }
         }
         public static async Task<ApiResult<List<Notification>>> GetNotifications(DateTime minTime, DateTime maxTime, AppName appName, int count = 0)

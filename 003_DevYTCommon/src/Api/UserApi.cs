@@ -6,6 +6,7 @@ using System;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading.Tasks;
+using Aes = Dev.Common.Cryptography.Aes;
 using Code = Dev.YT.Common.Models.Code;
 
 namespace Dev.YT.Common.Api
@@ -52,7 +53,7 @@ namespace Dev.YT.Common.Api
         public static async Task<ApiResult<DateTime>> AppendVip(int days)
         {
             var token = await CommonApi.GetToken();
-            var content = Convert.ToBase64String(Aes.Byte2Byte(Encoding.UTF8.GetBytes($"{UserHelper.LogInUser.ID}'{days}'{token}"), OperationType.En, PaddingMode.PKCS7));
+            var content = Convert.ToBase64String(Aes.Byte2Byte(Encoding.UTF8.GetBytes($"{UserHelper.LogInUser.ID}'{days}'{token}"), OperationType.Encrypt, PaddingMode.PKCS7));
             var json = JsonConvert.SerializeObject(new
             {
                 id = UserHelper.LogInUser.ID,
