@@ -1,6 +1,14 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
+using Xunit;
+
+// The app keeps its state in statics (the logged-in user, the settings), so tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Tests
 {
@@ -16,5 +24,36 @@ namespace Tests
         }
 
         public static string DataFolder => Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+
+        static readonly Lazy<DiaryServer.Settings> _server = new Lazy<DiaryServer.Settings>(() =>
+        {
+            var settings = DiaryServer.Settings.Load(Path.Combine(AppContext.BaseDirectory, "settings.json"));
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            settings.Port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            var server = new DiaryServer.Server(settings, ServerOutput);
+            server.Start();
+            Environment.SetEnvironmentVariable("DIARY_API_URL", server.Url);
+            return settings;
+        });
+
+        public static readonly StringWriter ServerOutputText = new StringWriter();
+        static readonly TextWriter ServerOutput = TextWriter.Synchronized(ServerOutputText);
+
+        /// <summary>Starts the stand-in server once and points the client at it; returns its operator data.</summary>
+        public static DiaryServer.Settings Server => _server.Value;
+
+        /// <summary>The last code the server sent to the account.</summary>
+        public static string LastCode(string account)
+        {
+            lock (ServerOutput)
+                return Regex.Matches(ServerOutputText.ToString(), $"to {Regex.Escape(account)}: captcha (\\d{{6}})").Last().Groups[1].Value;
+        }
+
+        static int _accounts;
+        /// <summary>An e-mail account that no other test uses.</summary>
+        public static string NewEmail() => $"user{++_accounts}@mail.example";
+        public static string NewPhone() => $"139{++_accounts:D8}";
     }
 }

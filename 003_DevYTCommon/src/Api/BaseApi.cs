@@ -40,6 +40,8 @@ namespace Dev.YT.Common.Api
         }
         public static async Task<ApiResult<T>> Request<T>(string controller, string action, string postData = null, bool isPost = true, string apiUrl = Constant.ApiBaseUrl)
         {
+            // DIARY_API_URL, when set, stands in for both service addresses (a server on this machine).
+            apiUrl = Environment.GetEnvironmentVariable("DIARY_API_URL") ?? apiUrl;
             string json;
             if (isPost)
             {
