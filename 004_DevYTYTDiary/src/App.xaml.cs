@@ -3,8 +3,6 @@ using System.Runtime.CompilerServices;
 using Dev.YT.YTDiary.ViewModels;
 using Dev.YT.YTDiary.Helpers;
 using Dev.YT.YTDiary.Views;
-using Dev.YT.YTDiary.Repositories;
-using Dev.YT.YTDiary.Models;
 using Dev.YT.Common.Models;
 
 namespace Dev.YT.YTDiary

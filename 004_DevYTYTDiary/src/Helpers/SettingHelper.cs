@@ -3,6 +3,7 @@ using Dev.YT.Common;
 using System;
 using System.IO;
 using System.Text;
+using Cryptography = Dev.Common.Cryptography;
 
 namespace Dev.YT.YTDiary.Helpers
 {
@@ -34,7 +35,7 @@ namespace Dev.YT.YTDiary.Helpers
             get 
             {
                 if (string.IsNullOrEmpty(key)) throw new Exception("键不能为空");
-                var x = _sqliteConnection.Find(key);
+                var x = _sqliteConnection.Find<Dev.Common.Models.SettingItem>(key);
                 if (x == null) return "";
                 else return x.Value;
             }   

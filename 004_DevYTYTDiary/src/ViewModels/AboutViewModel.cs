@@ -44,7 +44,7 @@ namespace Dev.YT.YTDiary.ViewModels
 
             // On a failed request nothing is cached, so the next AboutViewModel tries again and
             // NewVersion stays false.
-            var r = await CommonApi.GetVersion(AppName.YTDiary, Platform.Android);
+            var r = await CommonApi.GetVersion(AppName.Diary, Platform.Android);
             if (!r.Success)
             {
                 return;

@@ -5,7 +5,6 @@ using Dev.Common.Android.Helpers;
 using Dev.YT.Common;
 using Dev.YT.Common.Api;
 using Dev.YT.YTDiary.Helpers;
-using Dev.YT.YTDiary.Models;
 using Dev.YT.YTDiary.Views;
 
 using GalaSoft.MvvmLight;

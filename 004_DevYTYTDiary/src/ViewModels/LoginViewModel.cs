@@ -97,7 +97,7 @@ namespace Dev.YT.YTDiary.ViewModels
                 }
 
                 //检查更新
-                var appUpdate = CommonApi.IsUpdating(AppName.Diary_APP);
+                var appUpdate = CommonApi.IsUpdating(AppName.Diary);
                 try
                 {
                     var updateResult = await appUpdate;
@@ -126,7 +126,7 @@ namespace Dev.YT.YTDiary.ViewModels
                     if (await PopupHelper.ShowDialog("为了保证您的数据安全，请更新客户端", "更新软件", "退出", "更新"))
                     {
                         await Launcher.OpenAsync(Constant.StoreLinks.Where(item => 
-                        item.Item1 == AppName.Diary_APP 
+                        item.Item1 == AppName.Diary 
                         && item.Item2 == Dev.YT.Common.Platform.Android).First().Item3);
                     }
                     return;

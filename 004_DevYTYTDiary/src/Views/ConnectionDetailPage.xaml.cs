@@ -1,6 +1,3 @@
-using Dev.Common.Repositories;
-using Dev.YT.YTDiary.Repositories;
-using Plugin.Permissions.Abstractions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,14 +1,8 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using Dev.Common.Handler;
 
-using Dev.YT.Common.Helpers;
-using Dev.YT.Common.LCHanddler;
-using Dev.YT.Common.Handlers;
 
-using Dev.YT.YTDiary.Common.ProfileBusiness;
-using Dev.YT.YTDiary.Common.Account;
 
 namespace Dev.YT.YTDiary.Views
 {

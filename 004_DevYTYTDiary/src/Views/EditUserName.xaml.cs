@@ -1,4 +1,3 @@
-using Dev.YT.YTDiary.Common.ViewModel;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,0 +1,20 @@
+using System;
+using System.Globalization;
+using Xamarin.Forms;
+
+namespace Dev.YT.YTDiary.Converters
+{
+    class IntTimeToDateTimeConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            // A yyMMdd int, such as 240315, as its date.
+            return TimeFormateHelper.GetDateTime((int)value);
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return TimeFormateHelper.GetTime((DateTime)value);
+        }
+    }
+}
