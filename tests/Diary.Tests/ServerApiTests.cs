@@ -16,7 +16,7 @@ namespace Tests
     {
         public ServerApiTests() => _ = TestSetup.Server;
 
-        static async Task<User> SignUp(string account, string password = "secret1", string recommend = "")
+        internal static async Task<User> SignUp(string account, string password = "secret1", string recommend = "")
         {
             if (UserHelper.IsEmail(account)) await UserApi.SendCaptchaEmail(account); else await UserApi.SendCaptchaSms(account);
             var id = await UserApi.AddUser(account, password, TestSetup.LastCode(account), recommend);

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -50,6 +51,24 @@ namespace Tests
             lock (ServerOutput)
                 return Regex.Matches(ServerOutputText.ToString(), $"to {Regex.Escape(account)}: captcha (\\d{{6}})").Last().Groups[1].Value;
         }
+
+        /// <summary>Starts the app as its users do (the stand-in host, against the test server) with its own data folder, types the actions, and returns the screen: first at the start, then after each action.</summary>
+        public static string[] RunApp(string dataFolder, params string[] actions)
+        {
+            _ = Server;
+            var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Host.dll")) { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
+            start.Environment["XDG_DATA_HOME"] = dataFolder;
+            start.Environment["DIARY_API_URL"] = Environment.GetEnvironmentVariable("DIARY_API_URL");
+            using var app = Process.Start(start);
+            var screen = app.StandardOutput.ReadToEndAsync();
+            foreach (var action in actions) app.StandardInput.WriteLine(action);
+            app.StandardInput.Close();
+            Assert.True(app.WaitForExit(120000), "the app did not end");
+            Assert.True(app.ExitCode == 0, screen.Result);
+            return screen.Result.Split("\n> ");
+        }
+
+        public static string NewDataFolder() => Directory.CreateDirectory(Path.Combine(DataFolder, Guid.NewGuid().ToString("N"))).FullName;
 
         static int _accounts;
         /// <summary>An e-mail account that no other test uses.</summary>

@@ -16,7 +16,7 @@ namespace Dev.YT.YTDiary.Controls
         public static readonly BindableProperty MaxLengthProperty = BindableProperty.Create(nameof(MaxLength), typeof(int), typeof(InputRow), int.MaxValue);
         public static readonly BindableProperty ButtonTextProperty = BindableProperty.Create(nameof(ButtonText), typeof(string), typeof(InputRow));
         public static readonly BindableProperty CommandProperty = BindableProperty.Create(nameof(Command), typeof(ICommand), typeof(InputRow));
-        public static readonly BindableProperty IsButtonVisableProperty = BindableProperty.Create(nameof(IsButtonVisable), typeof(bool), typeof(InputRow), false);
+        public static readonly BindableProperty IsButtonVisableProperty = BindableProperty.Create(nameof(IsButtonVisable), typeof(bool), typeof(InputRow), true);
 
         public string Tip { get => (string)GetValue(TipProperty); set => SetValue(TipProperty, value); }
         public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }

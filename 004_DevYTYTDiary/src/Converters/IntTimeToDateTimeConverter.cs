@@ -8,8 +8,8 @@ namespace Dev.YT.YTDiary.Converters
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // A yyMMdd int, such as 240315, as its date.
-            return TimeFormateHelper.GetDateTime((int)value);
+            // A yyMMdd int, such as 240315, as its date; zero means no date is set yet, and today is shown.
+            return (int)value == 0 ? DateTime.Today : TimeFormateHelper.GetDateTime((int)value);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
