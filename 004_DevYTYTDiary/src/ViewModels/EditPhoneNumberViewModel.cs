@@ -228,7 +228,7 @@ namespace Dev.YT.YTDiary.ViewModels
                                     case -4:
                                         await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("修改失败", "验证码不正确", "确定");
                                         break;
-                                    case 3:
+                                    case -3:
                                         await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("修改失败", "该账号已注册", "确定");
                                         break;
 
