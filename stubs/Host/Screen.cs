@@ -112,6 +112,7 @@ namespace Host
             var menuOpen = flyout != null && flyout.IsPresented;
             var root = menuOpen ? flyout.Flyout : page;
             var list = Views(root).OfType<ListView>().FirstOrDefault();
+            if (WaitingForUser() && verb != "answer") { NotFound(line + " (an alert waits for its answer)"); return; }
             switch (verb)
             {
                 case "type":

@@ -50,7 +50,7 @@ namespace Tests
             Assert.Equal("标题", Convert(new IsStringEmptyToTipConverter(), "标题", "无标题"));
             var dates = new IntTimeToDateTimeConverter();
             Assert.Equal(new DateTime(2024, 2, 29), Convert(dates, 240229));
-            Assert.Equal(250101, dates.ConvertBack(new DateTime(2025, 1, 1), typeof(int), null, CultureInfo.InvariantCulture));
+            Assert.Equal(DateTime.Today, Convert(dates, 0));
             Assert.Equal(true, Convert(new IsTodayConverter(), int.Parse(DateTime.Now.ToString("yyMMdd"))));
             Assert.Equal(false, Convert(new IsTodayConverter(), int.Parse(DateTime.Now.AddDays(-1).ToString("yyMMdd"))));
             Assert.Equal("第一行 第二行 第三行", Convert(new StrRemoveLineConverter(), "第一行\r\n第二行\n第三行"));

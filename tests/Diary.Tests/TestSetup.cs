@@ -58,7 +58,6 @@ namespace Tests
             _ = Server;
             var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Host.dll")) { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
             start.Environment["XDG_DATA_HOME"] = dataFolder;
-            start.Environment["DIARY_API_URL"] = Environment.GetEnvironmentVariable("DIARY_API_URL");
             using var app = Process.Start(start);
             var screen = app.StandardOutput.ReadToEndAsync();
             foreach (var action in actions) app.StandardInput.WriteLine(action);

@@ -14,7 +14,9 @@ namespace Dev.YT.YTDiary.Converters
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return TimeFormateHelper.GetTime((DateTime)value);
+            // A picked day is not written back: WritePageViewModel.DateChanged checks it, then loads
+            // it or puts the old day back, and it skips days equal to Time as changes of its own.
+            return Binding.DoNothing;
         }
     }
 }

@@ -234,8 +234,8 @@ namespace Dev.YT.YTDiary.ViewModels
                 if (items.Count > 0)
                 {
                     // Assumes items come newest first, so the last item is the oldest; the next
-                    // page starts one time unit before it.
-                    _timeIndex = items[items.Count - 1].Time - 1;
+                    // page starts the day before it.
+                    _timeIndex = TimeFormateHelper.GetTime(TimeFormateHelper.GetDateTime(items[items.Count - 1].Time).AddDays(-1));
                 }
 
                 foreach (var diary in items)

@@ -226,9 +226,9 @@ namespace Dev.YT.YTDiary.ViewModels
                 var diaries = await GetMoreDiaries();
                 if (diaries.Count > 0)
                 {
-                    // Moves the cursor just below the oldest diary received, so the next page
-                    // starts after it. For example, 240310 becomes 240309.
-                    _timeIndex = diaries[diaries.Count - 1].Time - 1;
+                    // Moves the cursor to the day before the oldest diary received, so the next
+                    // page starts after it. For example, 240310 becomes 240309 and 240301 becomes 240229.
+                    _timeIndex = TimeFormateHelper.GetTime(TimeFormateHelper.GetDateTime(diaries[diaries.Count - 1].Time).AddDays(-1));
                 }
 
                 foreach (var diary in diaries)// 完成数据的显示

@@ -320,7 +320,7 @@ namespace Dev.YT.YTDiary.ViewModels
                     if (newDiary == null)
                     {
                         await Application.Current.MainPage.DisplayAlert("保存失败", "保存失败", "关闭");
-                        Time = int.Parse(args.OldDate.ToString("yyMMdd")); //将时间退回之前的值
+                        RaisePropertyChanged(nameof(Time)); //将日期选择器退回之前的值
                         return;
                     }
                 }
@@ -329,7 +329,7 @@ namespace Dev.YT.YTDiary.ViewModels
             if (newTime > int.Parse(DateTime.Now.ToString("yyMMdd")) || newTime < 100101)
             {
                 await Application.Current.MainPage.DisplayAlert("日期范围错误", "日期范围为" + DateTime.Parse("2010/1/1").ToString("d") + " - " + DateTime.Now.ToString("d") + "（今天）。", "关闭");
-                Time = int.Parse(args.OldDate.ToString("yyMMdd"));//将时间退回之前的值
+                RaisePropertyChanged(nameof(Time));//将日期选择器退回之前的值
                 return;
             }
             // Loading replaces every field and the snapshot, so any unsaved edits are gone after
