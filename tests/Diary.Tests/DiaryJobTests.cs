@@ -120,5 +120,20 @@ namespace Tests
             }
             finally { Environment.SetEnvironmentVariable("DIARY_LOCATION", null); }
         }
+
+        [Fact]
+        public async Task A23_ErrorIsLoggedAndShared()
+        {
+            var logIn = await AccountWithDiaries();
+            UserHelper.LogInUser = (await Dev.YT.Common.Api.UserApi.LogIn(logIn[0].Substring(8), "secret1")).Value;
+            // A body the app cannot read: listing it fails in IncreaseDiaries, which reports through PopupHelper.ShowError.
+            await DiaryApi.AddOrEditDiary(new Diary(240101) { Title = "坏的", DiaryContent = null });
+            var data = TestSetup.NewDataFolder();
+            var screen = TestSetup.RunApp(data, logIn.Append("answer 反馈").ToArray());
+            Assert.Contains("[alert] 未知错误", screen[3]);
+            Assert.Contains($"[share] 映天日记日志: {data}/Diary.log1", screen[4]);
+            using var log = new Dev.Common.SQLiteHelper<Dev.Common.Models.ExceptionType>(System.IO.Path.Combine(data, "Diary.log1"), false);
+            Assert.Contains(log.Table<Dev.Common.Models.ExceptionType>().ToList(), row => row.Detail == "IncreaseDiaries" && row.Which.StartsWith("Diary, "));
+        }
     }
 }
