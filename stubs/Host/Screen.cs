@@ -77,6 +77,13 @@ namespace Host
 
         public int Run(TextReader input)
         {
+            // As on the phone, a new MainPage replaces the whole screen, modal pages included.
+            Application.Current.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == nameof(Application.MainPage))
+                    while (Application.Current.MainPage.Navigation.ModalStack.Count > 0)
+                        Application.Current.MainPage.Navigation.PopModalAsync(false);
+            };
             try
             {
                 Settle();
@@ -213,6 +220,9 @@ namespace Host
             return names;
         }
 
+        /// <summary>A tappable row is shown as one line, its labels inside it.</summary>
+        static bool InTappable(Element element) => element.Parent is View parent && (parent.GestureRecognizers.Count > 0 || InTappable(parent));
+
         void Print()
         {
             var page = Inner(Top);
@@ -236,7 +246,7 @@ namespace Host
             {
                 switch (view)
                 {
-                    case Label label when !string.IsNullOrEmpty(label.Text) && !(label.Parent is View parent && parent.GestureRecognizers.Count > 0):
+                    case Label label when !string.IsNullOrEmpty(label.Text) && !InTappable(label):
                         _out.WriteLine(label.Text);
                         break;
                     case InputView input:

@@ -1,10 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
+using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -53,18 +55,26 @@ namespace Tests
         }
 
         /// <summary>Starts the app as its users do (the stand-in host, against the test server) with its own data folder, types the actions, and returns the screen: first at the start, then after each action.</summary>
-        public static string[] RunApp(string dataFolder, params string[] actions)
+        public static string[] RunApp(string dataFolder, params IEnumerable<string> actions)
         {
             _ = Server;
             var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Host.dll")) { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
             start.Environment["XDG_DATA_HOME"] = dataFolder;
             using var app = Process.Start(start);
-            var screen = app.StandardOutput.ReadToEndAsync();
-            foreach (var action in actions) app.StandardInput.WriteLine(action);
-            app.StandardInput.Close();
+            var screen = new StringBuilder();
+            // Each action is taken only once the screen before it is shown, so it may read what happened (a code sent).
+            using var next = actions.GetEnumerator();
+            var typing = true;
+            for (string line; (line = app.StandardOutput.ReadLine()) != null;)
+            {
+                screen.Append(line).Append('\n');
+                if (line != "---" || !typing) continue;
+                if (next.MoveNext()) app.StandardInput.WriteLine(next.Current);
+                else { app.StandardInput.Close(); typing = false; }
+            }
             Assert.True(app.WaitForExit(120000), "the app did not end");
-            Assert.True(app.ExitCode == 0, screen.Result);
-            return screen.Result.Split("\n> ");
+            Assert.True(app.ExitCode == 0, screen.ToString());
+            return screen.ToString().Split("\n> ");
         }
 
         public static string NewDataFolder() => Directory.CreateDirectory(Path.Combine(DataFolder, Guid.NewGuid().ToString("N"))).FullName;

@@ -1,0 +1,149 @@
+using Dev.YT.Common;
+using Dev.YT.Common.Api;
+using Dev.YT.YTDiary.Common;
+using Dev.YT.YTDiary.Common.Models;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>The account, sharing and about jobs, each from the start: the stand-in host running App against the test server.</summary>
+    public class AccountJobTests
+    {
+        public AccountJobTests() => _ = TestSetup.Server;
+
+        static string[] LogIn(string account, string password = "secret1") => new[] { $"type 账号={account}", $"type 密码={password}", "tap 登录" };
+
+        static async Task<string> NewAccount(string account = null)
+        {
+            account ??= TestSetup.NewEmail();
+            await ServerApiTests.SignUp(account, "secret1");
+            UserHelper.LogInUser = null;
+            return account;
+        }
+
+        static string Run(params IEnumerable<string> actions) => string.Join("\n> ", TestSetup.RunApp(TestSetup.NewDataFolder(), actions));
+
+        [Fact]
+        public async Task A3_MaintenanceAndForcedUpdate()
+        {
+            var account = await NewAccount();
+            var flag = TestSetup.Server.IsUpdating.Single();
+            flag.Value = true;
+            flag.MoreInfo = "今晚维护";
+            try
+            {
+                var screen = TestSetup.RunApp(TestSetup.NewDataFolder(), LogIn(account).Append("answer 确定"));
+                Assert.Contains("[alert] 服务器维护: 今晚维护", screen[3]);
+                Assert.Contains("=== LoginPage", screen[4]);
+            }
+            finally { flag.Value = false; }
+            TestSetup.Server.MustUpdate["Android"] = true;
+            try
+            {
+                var screen = TestSetup.RunApp(TestSetup.NewDataFolder(), LogIn(account).Append("answer 更新"));
+                Assert.Contains("[alert] 更新软件", screen[3]);
+                Assert.Contains("[open] http://app.mi.com/details?id=com.example.diary", screen[4]);
+                Assert.Contains("=== LoginPage", screen[4]);
+            }
+            finally { TestSetup.Server.MustUpdate["Android"] = false; }
+        }
+
+        [Fact]
+        public async Task A4_SignUp()
+        {
+            var owner = await NewAccount();
+            UserHelper.LogInUser = (await UserApi.LogIn(owner, "secret1")).Value;
+            var recommend = (await UserApi.AddOrGetRecommend()).RecommendID;
+            UserHelper.LogInUser = null;
+            var email = TestSetup.NewEmail();
+            IEnumerable<string> SignUp()
+            {
+                yield return "tap 注册";
+                yield return "type 手机/邮箱=abc";
+                yield return "tap 发送";
+                yield return $"type 手机/邮箱={owner}";
+                yield return "tap 发送";
+                yield return "answer 取消";
+                yield return $"type 手机/邮箱={email}";
+                yield return "tap 发送";
+                yield return "answer 确定";
+                yield return "type 请输入验证码=" + (TestSetup.LastCode(email) == "000000" ? "111111" : "000000");
+                yield return "type 请输入密码=secret1";
+                yield return "tap 完成";
+                // A refused code clears the form.
+                yield return $"type 手机/邮箱={email}";
+                yield return "type 请输入密码=secret1";
+                yield return "type 请输入验证码=" + TestSetup.LastCode(email);
+                yield return "type 推荐码=" + recommend;
+                yield return "tap 完成";
+                yield return "answer 确定";
+            }
+            var screen = TestSetup.RunApp(TestSetup.NewDataFolder(), SignUp());
+            Assert.Contains("[HUD toast] 账号格式不正确", screen[3]);
+            Assert.Contains("[alert] 发送失败: 该邮箱已注册", screen[5]);
+            Assert.Contains("[alert] 发送成功", screen[8]);
+            Assert.Contains("秒)", screen[9]);
+            Assert.Contains("[HUD toast] 验证码不正确", screen[12]);
+            Assert.Contains("[alert] 提示: 推荐码正确", screen[17]);
+            Assert.Contains("=== 晨光日记 (DiariesPage)", screen[18]);
+            Assert.True((await UserApi.LogIn(email, "secret1")).Success);
+            UserHelper.LogInUser = (await UserApi.LogIn(owner, "secret1")).Value;
+            Assert.Equal(1, (await UserApi.AddOrGetRecommend()).SucceedNum);
+            UserHelper.LogInUser = null;
+        }
+
+        [Fact]
+        public async Task A5_ForgottenPassword()
+        {
+            var account = await NewAccount(TestSetup.NewPhone());
+            IEnumerable<string> Forgot()
+            {
+                yield return "tap 忘记";
+                yield return $"type 手机/邮箱={TestSetup.NewPhone()}";
+                yield return "tap 发送";
+                yield return "answer 确定";
+                yield return $"type 手机/邮箱={UserHelper.TestUser.Email}";
+                yield return "tap 发送";
+                yield return "answer 确定";
+                yield return $"type 手机/邮箱={account}";
+                yield return "tap 发送";
+                yield return "type 请输入验证码=" + TestSetup.LastCode(account);
+                yield return "type 请输入密码=newpass1";
+                yield return "tap 完成";
+            }
+            var screen = TestSetup.RunApp(TestSetup.NewDataFolder(), Forgot());
+            Assert.Contains("[alert] 发送失败: 不存在该账号", screen[3]);
+            Assert.Contains("[alert] 发送失败: 不能修改测试账号密码", screen[6]);
+            Assert.Contains("[HUD toast] 发送成功", screen[9]);
+            Assert.Contains("[HUD toast] 密码修改成功", screen[12]);
+            Assert.Contains($"=== LoginPage", screen[12]);
+            Assert.Contains($"[手机/邮箱: {account}]", screen[12]);
+            Assert.True((await UserApi.LogIn(account, "newpass1")).Success);
+        }
+
+        [Fact]
+        public async Task A13_A14_MenuProfileAndLogOut()
+        {
+            var account = await NewAccount();
+            var screen = TestSetup.RunApp(TestSetup.NewDataFolder(), LogIn(account).Concat(new[] { "menu", "tap 账号信息", "menu", "tap 账号信息", "back", "menu", "tap 平行时空", "back", "menu", "tap 关于", "back", "menu", "tap 账号信息", "tap 注销登录", "answer 确认" }));
+            Assert.Contains("--- menu", screen[4]);
+            Assert.Contains(account, screen[4]);
+            Assert.Contains("=== 账号信息 (UserInfo)", screen[5]);
+            Assert.DoesNotContain("--- menu", screen[5]);
+            Assert.Contains("<昵称 无 >>", screen[5]);
+            Assert.Contains($"<邮箱 {account} >>", screen[5]);
+            Assert.Contains("<手机 未绑定 >>", screen[5]);
+            Assert.Contains("=== 账号信息 (UserInfo)", screen[7]);
+            Assert.Contains("=== 晨光日记", screen[8]);
+            Assert.Contains("(DiariesConnection)", screen[10]);
+            Assert.Contains("(AboutPage)", screen[13]);
+            Assert.Contains("[alert] ", screen[17]);
+            Assert.Contains("=== LoginPage", screen[18]);
+            Assert.Contains($"[手机/邮箱: {account}]", screen[18]);
+            Assert.Contains("[输入密码: ]", screen[18]);
+        }
+    }
+}
