@@ -145,5 +145,116 @@ namespace Tests
             Assert.Contains($"[手机/邮箱: {account}]", screen[18]);
             Assert.Contains("[输入密码: ]", screen[18]);
         }
+
+        [Fact]
+        public async Task A15_EditName()
+        {
+            var account = await NewAccount();
+            var screen = TestSetup.RunApp(TestSetup.NewDataFolder(), LogIn(account).Concat(new[] { "menu", "tap 账号信息", "tap 昵称", "type 新昵称=", "tap 完成", "answer 确定", "type 新昵称=小红", "tap 完成", "back", "menu" }));
+            Assert.Contains("[alert] 修改失败: 没有输入昵称", screen[8]);
+            Assert.Contains("<昵称 小红 >>", screen[11]);
+            Assert.Contains("小红", screen[13].Substring(screen[13].IndexOf("--- menu")));
+            UserHelper.LogInUser = (await UserApi.LogIn(account, "secret1")).Value;
+            Assert.Equal("小红", UserHelper.LogInUser.UserName);
+            UserHelper.LogInUser = null;
+        }
+
+        [Fact]
+        public async Task A16_EditEmail()
+        {
+            var account = await NewAccount();
+            var taken = await NewAccount();
+            var email = TestSetup.NewEmail();
+            IEnumerable<string> Edit()
+            {
+                foreach (var action in LogIn(account)) yield return action;
+                yield return "menu";
+                yield return "tap 账号信息";
+                yield return "tap 邮箱";
+                yield return "type 填写密码=wrong1";
+                yield return $"type 填写新邮箱={email}";
+                yield return "tap 发送";
+                yield return "answer 确定";
+                yield return "type 填写密码=secret1";
+                yield return $"type 填写新邮箱={account}";
+                yield return "tap 发送";
+                yield return "answer 确定";
+                yield return "type 填写新邮箱=not-an-email";
+                yield return "tap 发送";
+                yield return "answer 确定";
+                yield return $"type 填写新邮箱={taken}";
+                yield return "tap 发送";
+                yield return "answer 取消";
+                yield return $"type 填写新邮箱={email}";
+                yield return "tap 发送";
+                yield return "answer 确定";
+                yield return "type 填写验证码=" + TestSetup.LastCode(email);
+                yield return "tap 完成";
+            }
+            var screen = TestSetup.RunApp(TestSetup.NewDataFolder(), Edit());
+            Assert.Contains("[alert] 发送失败: 密码错误", screen[9]);
+            Assert.Contains("[alert] 发送失败: 新邮箱不能和原邮箱相同", screen[13]);
+            Assert.Contains("[alert] 发送失败: 邮件地址格式不正确", screen[16]);
+            Assert.Contains("[alert] 发送失败: 该邮箱已注册", screen[19]);
+            Assert.Contains("[alert] 发送成功", screen[22]);
+            Assert.Contains($"<邮箱 {email} >>", screen[25]);
+            Assert.True((await UserApi.LogIn(email, "secret1")).Success);
+        }
+
+        [Fact]
+        public async Task A17_EditPhone()
+        {
+            var account = await NewAccount();
+            var phone = TestSetup.NewPhone();
+            var taken = TestSetup.NewPhone();
+            IEnumerable<string> Edit(string number, bool refusals)
+            {
+                foreach (var action in LogIn(account)) yield return action;
+                yield return "menu";
+                yield return "tap 账号信息";
+                yield return "tap 手机";
+                yield return "type 填写密码=secret1";
+                if (refusals)
+                {
+                    yield return "type 填写新手机号=12345";
+                    yield return "tap 发送";
+                    yield return "answer 确定";
+                }
+                yield return $"type 填写新手机号={number}";
+                yield return "tap 发送";
+                // The taken number is signed up by another user before the code is typed.
+                yield return "type 填写验证码=" + (number == taken ? TakeNumber(taken).Result : TestSetup.LastCode(number));
+                yield return "tap 完成";
+            }
+            var refused = TestSetup.RunApp(TestSetup.NewDataFolder(), Edit(taken, true));
+            Assert.Contains("[alert] 发送失败: 手机号地址格式不正确", refused[9]);
+            Assert.Contains("(60秒)", refused[12]);
+            Assert.Contains("[alert] 修改失败: 该账号已注册", refused[14]);
+            var screen = TestSetup.RunApp(TestSetup.NewDataFolder(), Edit(phone, false));
+            Assert.Contains($"<手机 {phone} >>", screen[11]);
+            Assert.True((await UserApi.LogIn(phone, "secret1")).Success);
+        }
+
+        /// <summary>Signs the number up as another user, then sends the number a code for the app to type.</summary>
+        static async Task<string> TakeNumber(string phone)
+        {
+            await NewAccount(phone);
+            await UserApi.SendCaptchaSms(phone);
+            return TestSetup.LastCode(phone);
+        }
+
+        [Fact]
+        public async Task A18_EditPassword()
+        {
+            var account = await NewAccount();
+            var screen = TestSetup.RunApp(TestSetup.NewDataFolder(), LogIn(account).Concat(new[] { "menu", "tap 账号信息", "tap 更改密码",
+                "type 填写原密码=wrong1", "type 填写新密码=newpass1", "tap 完成", "answer 关闭", "type 填写原密码=secret1", "type 填写新密码=123", "tap 完成", "type 填写新密码=newpass1", "tap 完成" }));
+            Assert.Contains("[alert] 修改失败: 原密码错误", screen[9]);
+            Assert.Contains("[HUD toast] 密码最小长度为6", screen[13]);
+            Assert.Contains("=== 账号信息 (UserInfo)", screen[15]);
+            Assert.True((await UserApi.LogIn(account, "newpass1")).Success);
+            var restarted = TestSetup.RunApp(TestSetup.NewDataFolder(), UserHelper.TestUser.Email.Length > 0 ? new[] { "tap 使用测试账号", "tap 登录", "menu", "tap 账号信息", "tap 更改密码", "type 填写原密码=" + UserHelper.TestUser.Password, "type 填写新密码=newpass1", "tap 完成" } : new string[0]);
+            Assert.Contains("[HUD toast] 不能修改测试账号的密码", restarted[8]);
+        }
     }
 }
