@@ -11,7 +11,7 @@ namespace Host
 {
     public class Screen
     {
-        const string Help = "actions: type NAME=TEXT (\\n for a new line) | tap TEXT | row N | scroll | refresh | date yyyy-MM-dd | switch NAME | menu | answer TEXT | back";
+        const string Help = "actions: type NAME=TEXT (\\n for a new line) | tap TEXT (tap alone: a button with no text) | row N | scroll | refresh | date yyyy-MM-dd | switch NAME | menu | answer TEXT | back";
         readonly MainLoop _loop;
         readonly TextWriter _out;
         Page _shown;
@@ -131,7 +131,7 @@ namespace Host
                     break;
                 case "tap":
                     if (!menuOpen && root.ToolbarItems.FirstOrDefault(t => t.Text == argument) is ToolbarItem item) { ((IMenuItemController)item).Activate(); return; }
-                    if (Views(root).OfType<Button>().FirstOrDefault(b => b.Text == argument && b.IsEnabled) is Button button) { ((IButtonController)button).SendClicked(); return; }
+                    if (Views(root).OfType<Button>().FirstOrDefault(b => (b.Text ?? "") == argument && b.IsEnabled) is Button button) { ((IButtonController)button).SendClicked(); return; }
                     var tapped = Views(root).FirstOrDefault(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any() && Views(v).OfType<Label>().Any(l => l.Text == argument));
                     if (tapped == null) { NotFound(argument); return; }
                     foreach (var tap in tapped.GestureRecognizers.OfType<TapGestureRecognizer>())

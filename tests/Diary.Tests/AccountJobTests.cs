@@ -256,5 +256,93 @@ namespace Tests
             var restarted = TestSetup.RunApp(TestSetup.NewDataFolder(), UserHelper.TestUser.Email.Length > 0 ? new[] { "tap 使用测试账号", "tap 登录", "menu", "tap 账号信息", "tap 更改密码", "type 填写原密码=" + UserHelper.TestUser.Password, "type 填写新密码=newpass1", "tap 完成" } : new string[0]);
             Assert.Contains("[HUD toast] 不能修改测试账号的密码", restarted[8]);
         }
+
+        [Fact]
+        public async Task A19_EditAvatar()
+        {
+            var account = await NewAccount();
+            var picked = System.IO.Path.Combine(TestSetup.NewDataFolder(), "photo.png");
+            using (var bitmap = new SkiaSharp.SKBitmap(600, 400))
+            {
+                bitmap.Erase(SkiaSharp.SKColors.OrangeRed);
+                System.IO.File.WriteAllBytes(picked, SkiaSharp.SKImage.FromBitmap(bitmap).Encode(SkiaSharp.SKEncodedImageFormat.Png, 100).ToArray());
+            }
+            var data = TestSetup.NewDataFolder();
+            System.Environment.SetEnvironmentVariable("DIARY_PICKED_IMAGE", picked);
+            string[] screen;
+            try { screen = TestSetup.RunApp(data, LogIn(account).Concat(new[] { "menu", "tap 账号信息", "tap", "tap 更改头像", "back", "back", "menu", "tap 账号信息", "tap 注销登录", "answer 确认" })); }
+            finally { System.Environment.SetEnvironmentVariable("DIARY_PICKED_IMAGE", null); }
+            Assert.Contains("[HUD success] 完成", screen[7]);
+            Assert.Contains("[image: /tmp/cropped-", screen[7]);
+            Assert.Contains("[image: /tmp/cropped-", screen[8]);
+            Assert.Contains("[image: /tmp/cropped-", screen[10]);
+            var saved = System.IO.File.ReadAllBytes(System.IO.Path.Combine(data, "HeadImage.png"));
+            Assert.InRange(saved.Length, 1, 10 * 1024);
+            UserHelper.LogInUser = (await UserApi.LogIn(account, "secret1")).Value;
+            Assert.Equal(saved, UserHelper.LogInUser.HeadImage);
+            UserHelper.LogInUser = null;
+            using var codec = SkiaSharp.SKCodec.Create(new System.IO.MemoryStream(saved));
+            Assert.Equal(SkiaSharp.SKEncodedImageFormat.Jpeg, codec.EncodedFormat);
+            Assert.Equal(new SkiaSharp.SKSizeI(132, 132), codec.Info.Size);
+            Assert.Contains($"[image: {data}/HeadImage.png]", screen[13]);
+        }
+
+        [Fact]
+        public async Task A20_A21_ShareDiaries()
+        {
+            var mine = await NewAccount();
+            var partner = await NewAccount(TestSetup.NewPhone());
+            UserHelper.LogInUser = (await UserApi.LogIn(partner, "secret1")).Value;
+            await UserApi.ChangeUserName("伙伴");
+            // Twelve diaries, the tenth on 1 March, so the second page starts across a month's start.
+            foreach (var day in new[] { 240312, 240311, 240310, 240309, 240308, 240307, 240306, 240305, 240304, 240301, 240229, 240228 })
+                await DiaryApi.AddOrEditDiary(new Diary(day) { Title = "p" + day, DiaryContent = System.Text.Encoding.UTF8.GetBytes("伙伴的日记") });
+            UserHelper.LogInUser = null;
+            var first = TestSetup.RunApp(TestSetup.NewDataFolder(), LogIn(mine).Concat(new[] { "menu", "tap 平行时空",
+                "type 手机或邮箱=abc", "tap 邀请", "type 手机或邮箱=" + mine, "tap 邀请", "type 手机或邮箱=" + TestSetup.NewPhone(), "tap 邀请", "answer 确定",
+                "type 手机或邮箱=" + partner, "tap 邀请", "answer 通知", "answer 确定" }));
+            Assert.Contains("[HUD error] 格式不正确", first[7]);
+            Assert.Contains("[HUD error] 不能邀请自己", first[9]);
+            Assert.Contains("[alert] 邀请失败: 不存在该手机账号", first[11]);
+            Assert.Contains("[alert] 邀请成功", first[14]);
+            Assert.Contains("[alert] 发送成功: 已向对方发送了短信通知", first[15]);
+            Assert.Contains($"SMS to {partner}: {mine} invites you", TestSetup.ServerOutputText.ToString());
+
+            var back = TestSetup.RunApp(TestSetup.NewDataFolder(), LogIn(partner).Concat(new[] { "menu", "tap 平行时空", "type 手机或邮箱=" + mine, "tap 邀请" }));
+            Assert.Contains("{更多}", back[7]);
+
+            var shared = TestSetup.RunApp(TestSetup.NewDataFolder(), LogIn(mine).Concat(new[] { "menu", "tap 平行时空", "scroll", "refresh", "row 0", "back",
+                "tap 更多", "tap 关闭平行时空", "answer 确认" }));
+            Assert.Contains("#9 p240301 | 24/03/01", shared[5]);
+            Assert.Equal(10, shared[5].Split('\n').Count(line => line.StartsWith("#")));
+            Assert.Contains("#11 p240228 | 24/02/28", shared[6]);
+            Assert.Equal(10, shared[7].Split('\n').Count(line => line.StartsWith("#")));
+            Assert.Contains("[日记标题: p240312] (read only)", shared[8]);
+            Assert.Contains("伙伴", shared[10]);
+            Assert.Contains("[alert] ", shared[11]);
+            Assert.Contains("(邀请)", shared[12]);
+            UserHelper.LogInUser = (await UserApi.LogIn(partner, "secret1")).Value;
+            Assert.Equal(0, (await DiaryApi.ExistDiaryConnectionTogether()).Value);
+            UserHelper.LogInUser = null;
+        }
+
+        [Fact]
+        public async Task A22_About()
+        {
+            var account = await NewAccount();
+            var current = TestSetup.RunApp(TestSetup.NewDataFolder(), LogIn(account).Concat(new[] { "menu", "tap 关于" }));
+            Assert.Contains("=== 关于映天日记 (AboutPage)", current[5]);
+            Assert.Contains("\n1.0.0\n", current[5]);
+            Assert.DoesNotContain("(有新版本)", current[5]);
+            var version = TestSetup.Server.Versions.Single();
+            version.CurVersion = "1.0.1";
+            try
+            {
+                var newer = TestSetup.RunApp(TestSetup.NewDataFolder(), LogIn(account).Concat(new[] { "menu", "tap 关于", "tap 有新版本" }));
+                Assert.Contains("(有新版本)", newer[5]);
+                Assert.Contains("[open] http://app.mi.com/details?id=com.example.ytdiary", newer[6]);
+            }
+            finally { version.CurVersion = "1.0.0"; }
+        }
     }
 }

@@ -76,5 +76,13 @@ namespace Tests
             Assert.Equal(SKEncodedImageFormat.Jpeg, codec.EncodedFormat);
             Assert.Equal(new SKSizeI(132, 132), codec.Info.Size);
         }
+
+        [Fact]
+        public void VipPage_Opens()
+        {
+            var page = new Dev.YT.YTDiary.Views.VipPage();
+            var label = Assert.IsType<Xamarin.Forms.Label>(Assert.Single(((Xamarin.Forms.StackLayout)page.Content).Children));
+            Assert.False(string.IsNullOrEmpty(label.Text));
+        }
     }
 }
