@@ -30,6 +30,8 @@ namespace Tests
         public async Task A3_MaintenanceAndForcedUpdate()
         {
             var account = await NewAccount();
+            var saved = TestSetup.NewDataFolder();
+            TestSetup.RunApp(saved, LogIn(account));
             var flag = TestSetup.Server.IsUpdating.Single();
             flag.Value = true;
             flag.MoreInfo = "今晚维护";
@@ -38,6 +40,10 @@ namespace Tests
                 var screen = TestSetup.RunApp(TestSetup.NewDataFolder(), LogIn(account).Append("answer 确定"));
                 Assert.Contains("[alert] 服务器维护: 今晚维护", screen[3]);
                 Assert.Contains("=== LoginPage", screen[4]);
+                // The start's own log-in, with the account saved, stops there too.
+                var restarted = TestSetup.RunApp(saved, "answer 确定");
+                Assert.Contains("[alert] 服务器维护: 今晚维护", restarted[0]);
+                Assert.Contains("=== LoginPage", restarted[1]);
             }
             finally { flag.Value = false; }
             TestSetup.Server.MustUpdate["Android"] = true;
@@ -47,6 +53,10 @@ namespace Tests
                 Assert.Contains("[alert] 更新软件", screen[3]);
                 Assert.Contains("[open] http://app.mi.com/details?id=com.example.diary", screen[4]);
                 Assert.Contains("=== LoginPage", screen[4]);
+                var restarted = TestSetup.RunApp(saved, "answer 更新");
+                Assert.Contains("[alert] 更新软件", restarted[0]);
+                Assert.Contains("[open] http://app.mi.com/details?id=com.example.diary", restarted[1]);
+                Assert.Contains("=== LoginPage", restarted[1]);
             }
             finally { TestSetup.Server.MustUpdate["Android"] = false; }
         }
