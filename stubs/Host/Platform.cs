@@ -32,12 +32,6 @@ namespace Host
             _posted.Release();
         }
 
-        public override void Send(SendOrPostCallback callback, object state)
-        {
-            if (Thread.CurrentThread == Thread) callback(state);
-            else { using var done = new ManualResetEventSlim(); Post(s => { callback(s); done.Set(); }, state); done.Wait(); }
-        }
-
         public override void OperationStarted() => Interlocked.Increment(ref _operations);
         public override void OperationCompleted() => Interlocked.Decrement(ref _operations);
 
