@@ -24,8 +24,6 @@ namespace Tests
             return account;
         }
 
-        static string Run(params IEnumerable<string> actions) => string.Join("\n> ", TestSetup.RunApp(TestSetup.NewDataFolder(), actions));
-
         [Fact]
         public async Task A3_MaintenanceAndForcedUpdate()
         {
@@ -263,7 +261,7 @@ namespace Tests
             Assert.Contains("[HUD toast] 密码最小长度为6", screen[13]);
             Assert.Contains("=== 账号信息 (UserInfo)", screen[15]);
             Assert.True((await UserApi.LogIn(account, "newpass1")).Success);
-            var restarted = TestSetup.RunApp(TestSetup.NewDataFolder(), UserHelper.TestUser.Email.Length > 0 ? new[] { "tap 使用测试账号", "tap 登录", "menu", "tap 账号信息", "tap 更改密码", "type 填写原密码=" + UserHelper.TestUser.Password, "type 填写新密码=newpass1", "tap 完成" } : new string[0]);
+            var restarted = TestSetup.RunApp(TestSetup.NewDataFolder(), "tap 使用测试账号", "tap 登录", "menu", "tap 账号信息", "tap 更改密码", "type 填写原密码=" + UserHelper.TestUser.Password, "type 填写新密码=newpass1", "tap 完成");
             Assert.Contains("[HUD toast] 不能修改测试账号的密码", restarted[8]);
         }
 

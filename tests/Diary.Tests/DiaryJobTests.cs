@@ -17,12 +17,15 @@ namespace Tests
         static readonly string Today = DateTime.Now.ToString("yy/MM/dd");
 
         /// <summary>A new account with diaries on the given days; returns the actions that log it in.</summary>
-        static async Task<string[]> AccountWithDiaries(params int[] days)
+        static Task<string[]> AccountWithDiaries(params int[] days) => AccountWith(days.Select(day => new Diary(day) { Title = "d" + day, DiaryContent = Encoding.UTF8.GetBytes("第一行\n第二行") }).ToArray());
+
+        /// <summary>A new account holding the given diaries; returns the actions that log it in.</summary>
+        static async Task<string[]> AccountWith(params Diary[] diaries)
         {
             var account = TestSetup.NewEmail();
             await ServerApiTests.SignUp(account, "secret1");
-            foreach (var day in days)
-                await DiaryApi.AddOrEditDiary(new Diary(day) { Title = "d" + day, DiaryContent = Encoding.UTF8.GetBytes("第一行\n第二行") });
+            foreach (var diary in diaries)
+                await DiaryApi.AddOrEditDiary(diary);
             UserHelper.LogInUser = null;
             return new[] { $"type 账号={account}", "type 密码=secret1", "tap 登录" };
         }
@@ -65,9 +68,7 @@ namespace Tests
         [Fact]
         public async Task A8_OldRtfBodyReadsAsText()
         {
-            var logIn = await AccountWithDiaries();
-            UserHelper.LogInUser = (await Dev.YT.Common.Api.UserApi.LogIn(logIn[0].Substring(8), "secret1")).Value;
-            await DiaryApi.AddOrEditDiary(new Diary(200101) { Title = "旧", DiaryContent = Encoding.UTF8.GetBytes(@"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\f0 First \b line\b0\par Second line\par}") });
+            var logIn = await AccountWith(new Diary(200101) { Title = "旧", DiaryContent = Encoding.UTF8.GetBytes(@"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\f0 First \b line\b0\par Second line\par}") });
             var screen = Run(logIn, "row 0");
             Assert.Contains("#0 旧 | 20/01/01  Wed | First line Second line", screen[0]);
             var web = screen[1].Split('\n').Single(line => line.StartsWith("web: "));
@@ -124,10 +125,8 @@ namespace Tests
         [Fact]
         public async Task A23_ErrorIsLoggedAndShared()
         {
-            var logIn = await AccountWithDiaries();
-            UserHelper.LogInUser = (await Dev.YT.Common.Api.UserApi.LogIn(logIn[0].Substring(8), "secret1")).Value;
             // A body the app cannot read: listing it fails in IncreaseDiaries, which reports through PopupHelper.ShowError.
-            await DiaryApi.AddOrEditDiary(new Diary(240101) { Title = "坏的", DiaryContent = null });
+            var logIn = await AccountWith(new Diary(240101) { Title = "坏的", DiaryContent = null });
             var data = TestSetup.NewDataFolder();
             var screen = TestSetup.RunApp(data, logIn.Append("answer 反馈").ToArray());
             Assert.Contains("[alert] 未知错误", screen[3]);

@@ -1,4 +1,3 @@
-using Dev.Common.Cryptography;
 using Dev.YT.Common;
 using Dev.YT.Common.Api;
 using Dev.YT.Common.Models;
