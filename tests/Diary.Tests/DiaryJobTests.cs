@@ -54,15 +54,18 @@ namespace Tests
         [Fact]
         public async Task A7_A8_WriteReadAndEdit()
         {
-            var screen = Run(await AccountWithDiaries(240101), "tap 新建", "type 日记标题=今天", "type 在这里输入日记内容=早上\\n晚上", "tap 保存",
-                "row 0", "tap 编辑", "type 在这里输入日记内容=**好**", "tap 更多", "switch Markdown", "tap 保存", "row 0", "back", "row 1");
+            var logIn = await AccountWith(new Diary(240101) { Title = "d240101", DiaryContent = Encoding.UTF8.GetBytes("第一行\n第二行") }, new Diary(231231) { Title = "无字" });
+            var screen = Run(logIn, "tap 新建", "type 日记标题=今天", "type 在这里输入日记内容=早上\\n晚上", "tap 保存",
+                "row 0", "tap 编辑", "type 在这里输入日记内容=**好**", "tap 更多", "switch Markdown", "tap 保存", "row 0", "back", "row 1", "back", "row 2");
             Assert.Contains("#0 今天 | " + Today, screen[4]);
             Assert.Contains("#1 d240101", screen[4]);
             Assert.Contains("web: 早上<br />晚上", screen[5]);
             Assert.Contains("#0 今天 | " + Today + "  " + DateTime.Now.ToString("ddd") + " | **好**", screen[10]);
-            Assert.Equal(2, Rows(screen[10]));
+            Assert.Equal(3, Rows(screen[10]));
             Assert.Contains("web: <p><strong>好</strong></p>", screen[11]);
             Assert.Contains("web: 第一行<br />第二行", screen[13]);
+            Assert.Contains("[日记标题: 无字]", screen[15]);
+            Assert.Equal("web: ", screen[15].Split('\n').Single(line => line.StartsWith("web: ")));
         }
 
         [Fact]

@@ -851,6 +851,7 @@ namespace Dev.YT.YTDiary.ViewModels
             Feelings = notifyDiary.Diary.Feelings;
             DiaryContentStr = notifyDiary.DiaryContentStr;
             //将正文转换成Html
+            DiaryContentHtml = "";
             if (DiaryID > 0)
             {
                 if (notifyDiary.Diary.DiaryContent != null && notifyDiary.Diary.DiaryContent.Length != 0)
