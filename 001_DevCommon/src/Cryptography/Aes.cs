@@ -38,7 +38,7 @@ namespace Dev.Common.Cryptography
             {
                 return null;
             }
-            var aes = System.Security.Cryptography.Aes.Create();
+            using var aes = System.Security.Cryptography.Aes.Create();
             aes.Key = bKey;
             aes.IV = bVector;
             aes.Padding = padding;
@@ -53,7 +53,10 @@ namespace Dev.Common.Cryptography
                 transform = aes.CreateDecryptor(aes.Key, aes.IV);
             }
 
-            return transform.TransformFinalBlock(data, 0, data.Length);
+            using (transform)
+            {
+                return transform.TransformFinalBlock(data, 0, data.Length);
+            }
         }
     }
 }

@@ -8,7 +8,7 @@ namespace Dev.Common.Email
     {
         public static void SendEmail(MailInformation mailInformation, ClientInformation clientInformation)
         {
-            var mailMessage = new MailMessage
+            using var mailMessage = new MailMessage
             {
                 From = new MailAddress(mailInformation.FromAddress, mailInformation.FromDisplayName),
                 Subject = mailInformation.Subject,
@@ -20,12 +20,13 @@ namespace Dev.Common.Email
 
             mailMessage.To.Add(mailInformation.ToAddress);
 
-            new SmtpClient
+            using var smtpClient = new SmtpClient
             {
                 Host = clientInformation.Host,
                 EnableSsl = clientInformation.EnableSsl,
                 Credentials = new NetworkCredential(clientInformation.Account, clientInformation.Password)
-            }.Send(mailMessage);
+            };
+            smtpClient.Send(mailMessage);
         }
     }
 }
