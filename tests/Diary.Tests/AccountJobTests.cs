@@ -81,7 +81,7 @@ namespace Tests
                 yield return "type 请输入验证码=" + (TestSetup.LastCode(email) == "000000" ? "111111" : "000000");
                 yield return "type 请输入密码=secret1";
                 yield return "tap 完成";
-                // A refused code clears the form.
+                // A refused code, then the right one.
                 yield return $"type 手机/邮箱={email}";
                 yield return "type 请输入密码=secret1";
                 yield return "type 请输入验证码=" + TestSetup.LastCode(email);

@@ -85,7 +85,7 @@ namespace Dev.YT.YTDiary.ViewModels
                     return;
                 }
 
-                if (!UserHelper.IsEmail(NewEmail))
+                if (!UserHelper.IsEmail(NewEmail.Trim()))
                 {
                     await Application.Current.MainPage.DisplayAlert("发送失败", "邮件地址格式不正确", "确定");
                     return;
@@ -95,7 +95,7 @@ namespace Dev.YT.YTDiary.ViewModels
                 // differs from it.
                 _acceptEmail = NewEmail;
 
-                var existUser = await UserApi.ExistUser(NewEmail);
+                var existUser = await UserApi.ExistUser(NewEmail.Trim());
                 if (!existUser.Success)
                 {
                     throw new Exception(existUser.Message);
@@ -108,13 +108,13 @@ namespace Dev.YT.YTDiary.ViewModels
                     {
                         // Replaces the whole page stack with the login page for the existing
                         // account.
-                        Application.Current.MainPage = new LoginPage(NewEmail);
+                        Application.Current.MainPage = new LoginPage(NewEmail.Trim());
                     }
 
                     return;
                 }
 
-                var result = await UserApi.SendCaptchaEmail(NewEmail);
+                var result = await UserApi.SendCaptchaEmail(NewEmail.Trim());
                 if (!result.Success)
                 {
                     throw new Exception(result.Message);
@@ -122,14 +122,15 @@ namespace Dev.YT.YTDiary.ViewModels
 
                 await Application.Current.MainPage.DisplayAlert("发送成功", "如果没收到邮件，请检查垃圾箱", "确定");
 
-                // The countdown starts only after the send succeeds. It runs on a System.Timers
-                // thread, decrements TimeSecond once a second from 60 and stops at 0.
+                // The countdown starts only after the send succeeds. Each System.Timers tick hands
+                // on to the main thread, which decrements TimeSecond once a second from 60 and
+                // stops at 0.
                 var timer = new Timer()
                 {
                     Enabled = true,
                     Interval = 1000
                 };
-                timer.Elapsed += (object ee, ElapsedEventArgs a) =>
+                timer.Elapsed += (object ee, ElapsedEventArgs a) => Device.BeginInvokeOnMainThread(() =>
                 {
                     if (TimeSecond <= 0)
                     {
@@ -138,7 +139,7 @@ namespace Dev.YT.YTDiary.ViewModels
                     }
 
                     TimeSecond--;
-                };
+                });
                 TimeSecond = 60;
                 timer.Start();
             }

@@ -98,7 +98,7 @@ namespace Dev.YT.YTDiary.ViewModels
                             return;
                         }
 
-                        if (!UserHelper.IsPhoneNumber(NewPhoneNumber))
+                        if (!UserHelper.IsPhoneNumber(NewPhoneNumber.Trim()))
                         {
                             await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("发送失败", "手机号地址格式不正确", "确定");
                             return;
@@ -106,7 +106,7 @@ namespace Dev.YT.YTDiary.ViewModels
 
                         _acceptPhoneNumber = NewPhoneNumber;
 
-                        var exist = await UserApi.ExistUser(NewPhoneNumber);
+                        var exist = await UserApi.ExistUser(NewPhoneNumber.Trim());
                         if (!exist.Success)
                         {
                             throw new Exception(exist.Message);
@@ -118,12 +118,12 @@ namespace Dev.YT.YTDiary.ViewModels
                                 bool useExistUser = await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("发送失败", "该手机号已注册，是否登录该账号？", "确定", "取消");
                                 if (useExistUser)
                                 {
-                                    Xamarin.Forms.Application.Current.MainPage = new LoginPage(NewPhoneNumber);
+                                    Xamarin.Forms.Application.Current.MainPage = new LoginPage(NewPhoneNumber.Trim());
                                 }
                             }
                             else
                             {
-                                ApiResult result = await UserApi.SendCaptchaSms(NewPhoneNumber);//发送验证码
+                                ApiResult result = await UserApi.SendCaptchaSms(NewPhoneNumber.Trim());//发送验证码
                                 if (!result.Success)
                                 {
                                     throw new Exception(result.Message);
@@ -134,7 +134,7 @@ namespace Dev.YT.YTDiary.ViewModels
                                     Enabled = true,
                                     Interval = 1000
                                 };
-                                timer.Elapsed += (object e, ElapsedEventArgs a) =>
+                                timer.Elapsed += (object e, ElapsedEventArgs a) => Device.BeginInvokeOnMainThread(() =>
                                 {
                                     if (TimeSecond <= 0)
                                     {
@@ -143,7 +143,7 @@ namespace Dev.YT.YTDiary.ViewModels
                                     }
 
                                     TimeSecond--;
-                                };
+                                });
 
                                 TimeSecond = 60;
                                 timer.Start();

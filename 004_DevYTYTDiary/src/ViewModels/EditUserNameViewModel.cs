@@ -52,7 +52,7 @@ namespace Dev.YT.YTDiary.ViewModels
             {
                 return _finish ?? (_finish = new RelayCommand(async () =>
                 {
-                    if (string.IsNullOrEmpty(NewUserName))
+                    if (string.IsNullOrWhiteSpace(NewUserName))
                     {
                         await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("修改失败", "没有输入昵称，请重新填写", "确定");
                         return;

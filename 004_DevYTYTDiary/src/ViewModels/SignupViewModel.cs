@@ -222,17 +222,18 @@ namespace Dev.YT.YTDiary.ViewModels {
             HaveSendCode = true;
 
             // Each send creates a new timer that ticks once a second and stops itself when
-            // TimeSecond reaches 0. Elapsed fires off the UI thread, so TimeSecond changes there.
+            // TimeSecond reaches 0. Elapsed fires off the UI thread and hands on to the main thread,
+            // where TimeSecond changes.
             Timer timer = new Timer();
             timer.Enabled = true;
             timer.Interval = 1000;
-            timer.Elapsed += (ee, a) => {
+            timer.Elapsed += (ee, a) => Xamarin.Forms.Device.BeginInvokeOnMainThread(() => {
                 if (TimeSecond <= 0) {
                     timer.Stop();
                     return;
                 }
                 TimeSecond--;
-            };
+            });
             // Set after the Elapsed handler is attached. 60 ticks of 1000 ms give a 60-second wait
             // before Send accepts another request.
             TimeSecond = 60;
@@ -252,7 +253,8 @@ namespace Dev.YT.YTDiary.ViewModels {
         }
 
         /// <summary>
-        /// Runs only when IsLegal passes. The form is cleared only when no exception was thrown.
+        /// Runs only when IsLegal passes. The form is cleared only when the signup or the change
+        /// went through.
         /// Any exception, including the default branches of Signup and ChangePassword, shows a
         /// generic connection error.
         /// </summary>
@@ -262,16 +264,20 @@ namespace Dev.YT.YTDiary.ViewModels {
             }
             IsBusy = true;
             try {
+                bool success;
                 if (IsSignup) {
-                    await Signup();
+                    success = await Signup();
                 } else {
                     //修改密码
-                    bool success = await ChangePassword();
+                    success = await ChangePassword();
                     if (success) {
                         App.Locator.Login.Account = Account.Trim();
                         App.Locator.Login.Password = Password;
                         await App.CurrentPage.Navigation.PopModalAsync();
                     }
+                }
+                if (!success) {
+                    return;
                 }
                 //清除数据
                 Account = string.Empty;
@@ -326,7 +332,7 @@ namespace Dev.YT.YTDiary.ViewModels {
         /// root page with the main page. The VIP end date gets 30 days with a recommend code and 20
         /// without, the 10-day bonus named in the dialog.
         /// </summary>
-        public async Task Signup() {
+        public async Task<bool> Signup() {
             ApiResult<int> result = await UserApi.AddUser(Account.Trim(), Password, Code.Trim(), Recommend.Trim());
             if (result.Success) {
                 UserHelper.LogInUser = new Dev.YT.Common.Models.User {
@@ -352,6 +358,7 @@ namespace Dev.YT.YTDiary.ViewModels {
                 SettingHelper.Instance.SetAvatar(UserHelper.LogInUser.HeadImage);
 
                 Xamarin.Forms.Application.Current.MainPage = new Views.MainPage();
+                return true;
             } else {
                 // Server result codes: -3 wrong code, -2 unknown recommend code, 0 account already
                 // exists. Any other code throws and becomes the generic failure dialog.
@@ -369,6 +376,7 @@ namespace Dev.YT.YTDiary.ViewModels {
                         throw new Exception(result.Message);
                 }
             }
+            return false;
         }
 
         /// <summary>
