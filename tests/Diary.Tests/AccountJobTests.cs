@@ -332,6 +332,22 @@ namespace Tests
             UserHelper.LogInUser = (await UserApi.LogIn(partner, "secret1")).Value;
             Assert.Equal(0, (await DiaryApi.ExistDiaryConnectionTogether()).Value);
             UserHelper.LogInUser = null;
+
+            // The server goes out of reach before the page opens: the page says so.
+            var settings = DiaryServer.Settings.Load(System.IO.Path.Combine(System.AppContext.BaseDirectory, "settings.json"));
+            settings.Port = TestSetup.FreePort();
+            var server = new DiaryServer.Server(settings, System.IO.TextWriter.Null);
+            server.Start();
+            IEnumerable<string> Offline()
+            {
+                yield return "tap 使用测试账号";
+                yield return "tap 登录";
+                yield return "menu";
+                server.Dispose();
+                yield return "tap 平行时空";
+            }
+            var offline = TestSetup.RunAppAt(server.Url, TestSetup.NewDataFolder(), Offline());
+            Assert.Contains("[alert] 错误: 网络连接错误", offline[4]);
         }
 
         [Fact]

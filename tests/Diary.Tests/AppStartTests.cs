@@ -33,6 +33,11 @@ namespace Tests
             var restarted = TestSetup.RunApp(data);
             Assert.StartsWith("=== 晨光日记 (DiariesPage)", restarted[0]);
             Assert.Contains("#0 三月 | 24/03/01", restarted[0]);
+
+            // With the server out of reach, the start's own log-in says so and goes to the log-in page.
+            var offline = TestSetup.RunAppAt($"http://127.0.0.1:{TestSetup.FreePort()}/", data, "answer 确定");
+            Assert.Contains("[alert] 登录失败: 服务器连接错误", offline[0]);
+            Assert.Contains("=== LoginPage", offline[1]);
         }
     }
 }

@@ -31,15 +31,22 @@ namespace Tests
         static readonly Lazy<DiaryServer.Settings> _server = new Lazy<DiaryServer.Settings>(() =>
         {
             var settings = DiaryServer.Settings.Load(Path.Combine(AppContext.BaseDirectory, "settings.json"));
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            settings.Port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            settings.Port = FreePort();
             var server = new DiaryServer.Server(settings, ServerOutput);
             server.Start();
             Environment.SetEnvironmentVariable("DIARY_API_URL", server.Url);
             return settings;
         });
+
+        /// <summary>A loopback port that nothing listens on.</summary>
+        public static int FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
 
         public static readonly StringWriter ServerOutputText = new StringWriter();
         static readonly TextWriter ServerOutput = TextWriter.Synchronized(ServerOutputText);
@@ -75,6 +82,16 @@ namespace Tests
             Assert.True(app.WaitForExit(120000), "the app did not end");
             Assert.True(app.ExitCode == 0, screen.ToString());
             return screen.ToString().Split("\n> ");
+        }
+
+        /// <summary>Runs the app as RunApp does, against the server at <paramref name="url"/>.</summary>
+        public static string[] RunAppAt(string url, string dataFolder, params IEnumerable<string> actions)
+        {
+            _ = Server;
+            var url0 = Environment.GetEnvironmentVariable("DIARY_API_URL");
+            Environment.SetEnvironmentVariable("DIARY_API_URL", url);
+            try { return RunApp(dataFolder, actions); }
+            finally { Environment.SetEnvironmentVariable("DIARY_API_URL", url0); }
         }
 
         public static string NewDataFolder() => Directory.CreateDirectory(Path.Combine(DataFolder, Guid.NewGuid().ToString("N"))).FullName;

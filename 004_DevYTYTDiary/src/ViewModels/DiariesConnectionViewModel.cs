@@ -38,8 +38,8 @@ namespace Dev.YT.YTDiary.ViewModels
 
         private bool _haveConnected = false;
         /// <summary>
-        /// SetLocalLastTime runs before Load, while AnotherID is still 0, so the cache time read
-        /// here is for ID 0.
+        /// SetLocalLastTime runs before Load, while AnotherID is still 0; Load reads the cache time
+        /// again once the partner's ID is known.
         /// </summary>
         public DiariesConnectionViewModel()
         {
@@ -98,32 +98,41 @@ namespace Dev.YT.YTDiary.ViewModels
         }
 
         /// <summary>
-        /// A value of 0 means no mutual connection. On failure the exception escapes an async void
-        /// method and is not caught here.
+        /// A value of 0 means no mutual connection. On failure the error is shown and logged, and
+        /// the page stays unconnected.
         /// </summary>
         private async void Load()
         {
-            var anotherResult = await DiaryApi.ExistDiaryConnectionTogether();
-            if (anotherResult.Success)
+            try
             {
-                if (anotherResult.Value == 0)
+                var anotherResult = await DiaryApi.ExistDiaryConnectionTogether();
+                if (anotherResult.Success)
+                {
+                    if (anotherResult.Value == 0)
+                    {
+                        AnotherID = 0;
+                        return;
+                    }
+
+                    await Load(anotherResult.Value);
+                }
+                else
                 {
                     AnotherID = 0;
-                    return;
+                    throw new Exception();
                 }
-
-                await Load(anotherResult.Value);
             }
-            else
+            catch (Exception ex)
             {
-                AnotherID = 0;
-                throw new Exception();
+                await Application.Current.MainPage.DisplayAlert("错误", "网络连接错误", "关闭");
+                LogHelper.Instance.Log(ex, "Load");
             }
         }
 
         private async Task Load(int anotherID)
         {
             AnotherID = anotherID;
+            SetLocalLastTime();
             HaveConnected = true;
 
             await GetMoreDiary();

@@ -182,6 +182,7 @@ namespace Dev.YT.YTDiary.ViewModels
             }
             catch (Exception ex)
             {
+                IsRefreshing = false;
                 await Application.Current.MainPage.DisplayAlert("刷新失败", "网络连接错误", "关闭");
                 LogHelper.Instance.Log(ex, "刷新错误");
             }
@@ -223,7 +224,16 @@ namespace Dev.YT.YTDiary.ViewModels
             IsGetDiariesBusy = true;
             try
             {
+                var timeIndex = _timeIndex;
                 var diaries = await GetMoreDiaries();
+                // A pull to refresh moved the cursor back to today while this page loaded, so the
+                // page is stale; the rerun that the refresh asked for loads the first page.
+                if (_timeIndex != timeIndex)
+                {
+                    HasMoreSqlItems = true;
+                    return;
+                }
+
                 if (diaries.Count > 0)
                 {
                     // Moves the cursor to the day before the oldest diary received, so the next

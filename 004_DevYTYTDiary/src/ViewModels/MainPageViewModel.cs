@@ -92,6 +92,8 @@ namespace Dev.YT.YTDiary.ViewModels
             }
             catch (Exception)
             {
+                await PopupHelper.ShowDialogAsync("服务器连接错误", "登录失败", "确定");
+                Xamarin.Forms.Application.Current.MainPage = new LoginPage();
             }
         }
 
