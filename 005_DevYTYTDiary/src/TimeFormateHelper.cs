@@ -7,7 +7,7 @@ namespace Dev.YT.YTDiary
     {
         public static DateTime GetDateTime(int time)
         {
-            return GetDateTime(time.ToString());
+            return GetDateTime(time < 0 ? time.ToString() : time.ToString("D6"));
         }
 
 
@@ -27,7 +27,7 @@ namespace Dev.YT.YTDiary
         /// </summary>
         public static int GetTime(DateTime dateTime)
         {
-            return int.Parse(dateTime.ToString("yyMMdd"));
+            return int.Parse(dateTime.ToString("yyMMdd", CultureInfo.InvariantCulture));
         }
 
     }

@@ -89,6 +89,7 @@ namespace Tests
         {
             Assert.Equal(new DateTime(2024, 2, 29), TimeFormateHelper.GetDateTime(240229));
             Assert.Equal(240301, TimeFormateHelper.GetTime(new DateTime(2024, 3, 1)));
+            Assert.Equal(new DateTime(2009, 12, 31), TimeFormateHelper.GetDateTime(TimeFormateHelper.GetTime(new DateTime(2009, 12, 31))));
             Assert.Equal(0, TimeFormateHelper.GetDateTime("-1").Ticks);
             Assert.Throws<FormatException>(() => TimeFormateHelper.GetDateTime(20240301));
         }

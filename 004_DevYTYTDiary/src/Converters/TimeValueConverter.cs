@@ -17,7 +17,7 @@ namespace Dev.YT.YTDiary.Converters
             {
                 // Other values must be six yyMMdd digits. The "/" and the day name follow the
                 // current culture.
-                string time = value.ToString();
+                string time = ((int)value).ToString("D6");
                 return DateTime.ParseExact(time, "yyMMdd", CultureInfo.InvariantCulture).ToString("yy/MM/dd  ddd");
             }
 
@@ -27,7 +27,7 @@ namespace Dev.YT.YTDiary.Converters
         {
             // Returns a yyMMdd string, not an int.
             DateTime time = (DateTime)value;
-            return time.ToString("yyMMdd");
+            return time.ToString("yyMMdd", CultureInfo.InvariantCulture);
         }
     }
 }

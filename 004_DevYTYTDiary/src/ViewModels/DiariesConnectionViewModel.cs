@@ -10,6 +10,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using System.Windows.Input;
+using System.Globalization;
 using Xamarin.Forms;
 
 namespace Dev.YT.YTDiary.ViewModels
@@ -162,7 +163,7 @@ namespace Dev.YT.YTDiary.ViewModels
             {
                 // Resets the cursor to today as yyMMdd, so a later page starts from the current
                 // day again.
-                _timeIndex = int.Parse(DateTime.Now.ToString("yyMMdd"));
+                _timeIndex = int.Parse(DateTime.Now.ToString("yyMMdd", CultureInfo.InvariantCulture));
                 NotifyDiarys.Clear();
                 HasMoreSqlItems = true;
 

@@ -14,6 +14,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
+using System.Globalization;
 using Xamarin.Forms;
 
 namespace Dev.YT.YTDiary.ViewModels
@@ -35,7 +36,7 @@ namespace Dev.YT.YTDiary.ViewModels
         /// Paging cursor as a yyMMdd integer, so for example 15 March 2024 is 240315. Integer order
         /// matches date order, so "older" means "smaller".
         /// </summary>
-        private int _timeIndex = int.Parse(DateTime.Now.ToString("yyMMdd")); // 不会随数据添加而改变
+        private int _timeIndex = int.Parse(DateTime.Now.ToString("yyMMdd", CultureInfo.InvariantCulture)); // 不会随数据添加而改变
         private readonly int _pageSize = 10;
 
         private ObservableCollection<NotifyDiary> _notifyDiarys = new ObservableCollection<NotifyDiary>();
@@ -169,7 +170,7 @@ namespace Dev.YT.YTDiary.ViewModels
         {
             try
             {
-                _timeIndex = int.Parse(DateTime.Now.ToString("yyMMdd"));
+                _timeIndex = int.Parse(DateTime.Now.ToString("yyMMdd", CultureInfo.InvariantCulture));
 
                 NotifyDiarys.Clear();
                 HasMoreSqlItems = true;
@@ -386,7 +387,7 @@ namespace Dev.YT.YTDiary.ViewModels
                     // Diary times are yyMMdd integers, so comparing them as text with today's date
                     // finds today's entry. Because the list is newest first, only item 0 can be
                     // today's, and if it is, that entry is opened instead of a new one.
-                    if (NotifyDiarys.Count > 0 && NotifyDiarys[0].Time.ToString() == DateTime.Now.ToString("yyMMdd"))
+                    if (NotifyDiarys.Count > 0 && NotifyDiarys[0].Time.ToString() == DateTime.Now.ToString("yyMMdd", CultureInfo.InvariantCulture))
                     {
                         App.CurrentPage.Navigation.PushAsync(new WritePage(NotifyDiarys[0]));
                     }

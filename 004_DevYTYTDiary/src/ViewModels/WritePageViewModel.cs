@@ -18,6 +18,7 @@ using Dev.YT.YTDiary.Helpers;
 using Dev.Common;
 using Android;
 using System.Net.Http.Headers;
+using System.Globalization;
 
 namespace Dev.YT.YTDiary.ViewModels
 {
@@ -302,7 +303,7 @@ namespace Dev.YT.YTDiary.ViewModels
         {
             // Dates travel as yyMMdd integers, so 2019-03-05 becomes 190305; ordering of these
             // integers matches date order within one century.
-            int newTime = int.Parse(args.NewDate.ToString("yyMMdd"));
+            int newTime = int.Parse(args.NewDate.ToString("yyMMdd", CultureInfo.InvariantCulture));
             //如果日期没变就不管了
             if (newTime == Time)
             {
@@ -326,7 +327,7 @@ namespace Dev.YT.YTDiary.ViewModels
                 }
             }
             //检验日期范围
-            if (newTime > int.Parse(DateTime.Now.ToString("yyMMdd")) || newTime < 100101)
+            if (newTime > int.Parse(DateTime.Now.ToString("yyMMdd", CultureInfo.InvariantCulture)) || newTime < 100101)
             {
                 await Application.Current.MainPage.DisplayAlert("日期范围错误", "日期范围为" + DateTime.Parse("2010/1/1").ToString("d") + " - " + DateTime.Now.ToString("d") + "（今天）。", "关闭");
                 RaisePropertyChanged(nameof(Time));//将日期选择器退回之前的值

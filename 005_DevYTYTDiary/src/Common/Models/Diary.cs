@@ -2,6 +2,7 @@ using Dev.YT.Common;
 using System;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
+using System.Globalization;
 using SQLite;
 using Dev.Common;
 
@@ -58,7 +59,7 @@ namespace Dev.YT.YTDiary.Common.Models
                 Feelings = string.Empty;
                 Weather = string.Empty;
                 // Same yyMMdd encoding as TimeFormateHelper.GetTime, e.g. 240315.
-                Time = Convert.ToInt32(DateTime.Now.ToString("yyMMdd"));
+                Time = Convert.ToInt32(DateTime.Now.ToString("yyMMdd", CultureInfo.InvariantCulture));
                 Title = string.Empty;
                 Location = string.Empty;
                 UseMarkdown = false;
