@@ -15,7 +15,7 @@ namespace Dev.YT.Common
         /// <param name="email">待判断的邮箱地址</param>
         public static bool IsEmail(string email)
         {
-            string pattern = @"([a-zA-Z0-9_\.\-])+\@(([a-zA-Z0-9\-])+\.)+([a-zA-Z0-9]{2,5})+";
+            string pattern = @"^([a-zA-Z0-9_\.\-])+\@(([a-zA-Z0-9\-])+\.)+([a-zA-Z0-9]{2,5})+$";
             return Regex.IsMatch(email, pattern, RegexOptions.IgnoreCase);
         }
         /// <summary>

@@ -12,11 +12,11 @@ namespace Dev.YT.Common.Api
         #region 基本方法
         private static async Task<string> Post(string url, string postData)
         {
-            var client = new HttpClient
+            using var client = new HttpClient
             {
                 Timeout = TimeSpan.FromSeconds(20)
             };
-            var response = await client.PostAsync(url, new StringContent(postData ?? "", Encoding.UTF8, "application/json"));
+            using var response = await client.PostAsync(url, new StringContent(postData ?? "", Encoding.UTF8, "application/json"));
             if (response.IsSuccessStatusCode)
             {
                 var result = await response.Content.ReadAsStringAsync();
@@ -26,11 +26,11 @@ namespace Dev.YT.Common.Api
         }
         private static async Task<string> Get(string url)
         {
-            var client = new HttpClient
+            using var client = new HttpClient
             {
                 Timeout = TimeSpan.FromSeconds(20)
             };
-            var response = await client.GetAsync(url);
+            using var response = await client.GetAsync(url);
             if (response.IsSuccessStatusCode)
             {
                 var result = await response.Content.ReadAsStringAsync();

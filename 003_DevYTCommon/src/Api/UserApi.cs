@@ -75,17 +75,17 @@ namespace Dev.YT.Common.Api
         }
         public static async Task<ApiResult<bool>> ExistUser(string account)
         {
-            return await BaseApi.Request<bool>("user", "ExistUser", $"\"{account}\"");
+            return await BaseApi.Request<bool>("user", "ExistUser", JsonConvert.SerializeObject(account));
         }
         public static async Task<ApiResult> SendCaptchaEmail(string email)
         {
             //此处请勿将内容设为一个类
-            return await BaseApi.Request("User", "SendCaptchaEmail", $"\"{email}\"");
+            return await BaseApi.Request("User", "SendCaptchaEmail", JsonConvert.SerializeObject(email));
         }
         public static async Task<ApiResult> SendCaptchaSms(string phoneNumber)
         {
             //此处请勿将内容设为一个类
-            return await BaseApi.Request("User", "SendCaptchaSms", $"\"{phoneNumber}\"");
+            return await BaseApi.Request("User", "SendCaptchaSms", JsonConvert.SerializeObject(phoneNumber));
         }
         public static async Task<ApiResult> ChangeEmail(string code, string email)
         {
