@@ -303,7 +303,8 @@ namespace Tests
             UserHelper.LogInUser = (await UserApi.LogIn(partner, "secret1")).Value;
             await UserApi.ChangeUserName("伙伴");
             // Twelve diaries, the tenth on 1 March, so the second page starts across a month's start.
-            foreach (var day in new[] { 240312, 240311, 240310, 240309, 240308, 240307, 240306, 240305, 240304, 240301, 240229, 240228 })
+            var days = new[] { 240312, 240311, 240310, 240309, 240308, 240307, 240306, 240305, 240304, 240301, 240229, 240228 };
+            foreach (var day in days)
                 await DiaryApi.AddOrEditDiary(new Diary(day) { Title = "p" + day, DiaryContent = System.Text.Encoding.UTF8.GetBytes("伙伴的日记") });
             UserHelper.LogInUser = null;
             var first = TestSetup.RunApp(TestSetup.NewDataFolder(), LogIn(mine).Concat(new[] { "menu", "tap 平行时空",
@@ -331,7 +332,16 @@ namespace Tests
             Assert.Contains("(邀请)", shared[12]);
             UserHelper.LogInUser = (await UserApi.LogIn(partner, "secret1")).Value;
             Assert.Equal(0, (await DiaryApi.ExistDiaryConnectionTogether()).Value);
+
+            // Connected again, the page is pulled to refresh while its second page is on its way.
+            await DiaryApi.AddDiaryConnection(mine);
+            UserHelper.LogInUser = (await UserApi.LogIn(mine, "secret1")).Value;
+            await DiaryApi.AddDiaryConnection(partner);
+            Dev.YT.YTDiary.ViewModels.DiariesConnectionViewModel page = null;
+            TestSetup.OnMainLoop(() => page = new Dev.YT.YTDiary.ViewModels.DiariesConnectionViewModel(),
+                () => { page.ItemAppearing.Execute(new Xamarin.Forms.ItemVisibilityEventArgs(page.NotifyDiarys.Last(), 9)); page.Refresh.Execute(null); });
             UserHelper.LogInUser = null;
+            Assert.Equal(days.Take(10), page.NotifyDiarys.Select(diary => diary.Time));
 
             // The server goes out of reach before the page opens: the page says so.
             var settings = DiaryServer.Settings.Load(System.IO.Path.Combine(System.AppContext.BaseDirectory, "settings.json"));

@@ -4,7 +4,6 @@ using Dev.YT.YTDiary.Common.Models;
 using System;
 using System.Linq;
 using System.Text;
-using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -58,26 +57,12 @@ namespace Tests
             var days = new[] { 240312, 240311, 240310, 240309, 240308, 240307, 240306, 240305, 240304, 240303, 240302, 240301 };
             var logIn = await AccountWithDiaries(days);
             UserHelper.LogInUser = (await Dev.YT.Common.Api.UserApi.LogIn(logIn[0].Split('=')[1], "secret1")).Value;
-            var context = SynchronizationContext.Current;
-            var loop = new Host.MainLoop();
-            SynchronizationContext.SetSynchronizationContext(loop);
-            try
-            {
-                var list = new Dev.YT.YTDiary.ViewModels.DiariesViewModel();
-                list.SetLocalLastTime();
-                list.Refresh.Execute(null);
-                loop.RunUntilIdle(() => false, TimeSpan.FromSeconds(60));
-                // The second page is still on its way when the list is pulled to refresh.
-                list.ItemAppearing.Execute(new Xamarin.Forms.ItemVisibilityEventArgs(list.NotifyDiarys.Last(), 9));
-                list.Refresh.Execute(null);
-                loop.RunUntilIdle(() => false, TimeSpan.FromSeconds(60));
-                Assert.Equal(days.Take(10), list.NotifyDiarys.Select(diary => diary.Time));
-            }
-            finally
-            {
-                SynchronizationContext.SetSynchronizationContext(context);
-                UserHelper.LogInUser = null;
-            }
+            var list = new Dev.YT.YTDiary.ViewModels.DiariesViewModel();
+            // The second page is still on its way when the list is pulled to refresh.
+            TestSetup.OnMainLoop(() => { list.SetLocalLastTime(); list.Refresh.Execute(null); },
+                () => { list.ItemAppearing.Execute(new Xamarin.Forms.ItemVisibilityEventArgs(list.NotifyDiarys.Last(), 9)); list.Refresh.Execute(null); });
+            UserHelper.LogInUser = null;
+            Assert.Equal(days.Take(10), list.NotifyDiarys.Select(diary => diary.Time));
         }
 
         [Fact]

@@ -8,6 +8,7 @@ using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading;
 using Xunit;
 
 // The app keeps its state in statics (the logged-in user, the settings), so tests run one at a time.
@@ -88,10 +89,27 @@ namespace Tests
         public static string[] RunAppAt(string url, string dataFolder, params IEnumerable<string> actions)
         {
             _ = Server;
-            var url0 = Environment.GetEnvironmentVariable("DIARY_API_URL");
+            var testServerUrl = Environment.GetEnvironmentVariable("DIARY_API_URL");
             Environment.SetEnvironmentVariable("DIARY_API_URL", url);
             try { return RunApp(dataFolder, actions); }
-            finally { Environment.SetEnvironmentVariable("DIARY_API_URL", url0); }
+            finally { Environment.SetEnvironmentVariable("DIARY_API_URL", testServerUrl); }
+        }
+
+        /// <summary>Runs each step in the test process on the host's main loop, as the app's main thread does, and lets the app's work finish after it.</summary>
+        public static void OnMainLoop(params Action[] steps)
+        {
+            var context = SynchronizationContext.Current;
+            var loop = new Host.MainLoop();
+            SynchronizationContext.SetSynchronizationContext(loop);
+            try
+            {
+                foreach (var step in steps)
+                {
+                    step();
+                    loop.RunUntilIdle(() => false, TimeSpan.FromSeconds(60));
+                }
+            }
+            finally { SynchronizationContext.SetSynchronizationContext(context); }
         }
 
         public static string NewDataFolder() => Directory.CreateDirectory(Path.Combine(DataFolder, Guid.NewGuid().ToString("N"))).FullName;

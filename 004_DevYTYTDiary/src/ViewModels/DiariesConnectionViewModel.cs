@@ -208,6 +208,7 @@ namespace Dev.YT.YTDiary.ViewModels
 
             try
             {
+                var timeIndex = _timeIndex;
                 var items = default(System.Collections.Generic.List<Diary>);
 
                 // The cursor is inside the cached range, so the page is read locally and the
@@ -239,6 +240,14 @@ namespace Dev.YT.YTDiary.ViewModels
                     {
                         items = await GetDiariesFromServer(dateInterval.Days);
                     }
+                }
+
+                // A pull to refresh moved the cursor back to today while this page loaded, so the
+                // page is stale; the rerun that the refresh asked for loads the first page.
+                if (_timeIndex != timeIndex)
+                {
+                    HasMoreSqlItems = true;
+                    return;
                 }
 
                 if (items.Count > 0)
