@@ -344,10 +344,7 @@ namespace Tests
             Assert.Equal(days.Take(10), page.NotifyDiarys.Select(diary => diary.Time));
 
             // The server goes out of reach before the page opens: the page says so.
-            var settings = DiaryServer.Settings.Load(System.IO.Path.Combine(System.AppContext.BaseDirectory, "settings.json"));
-            settings.Port = TestSetup.FreePort();
-            var server = new DiaryServer.Server(settings, System.IO.TextWriter.Null);
-            server.Start();
+            var server = TestSetup.StartServer(System.IO.TextWriter.Null, out _);
             IEnumerable<string> Offline()
             {
                 yield return "tap 使用测试账号";

@@ -31,13 +31,20 @@ namespace Tests
 
         static readonly Lazy<DiaryServer.Settings> _server = new Lazy<DiaryServer.Settings>(() =>
         {
-            var settings = DiaryServer.Settings.Load(Path.Combine(AppContext.BaseDirectory, "settings.json"));
-            settings.Port = FreePort();
-            var server = new DiaryServer.Server(settings, ServerOutput);
-            server.Start();
+            var server = StartServer(ServerOutput, out var settings);
             Environment.SetEnvironmentVariable("DIARY_API_URL", server.Url);
             return settings;
         });
+
+        /// <summary>Starts a stand-in server with the settings of settings.json on a free loopback port.</summary>
+        public static DiaryServer.Server StartServer(TextWriter output, out DiaryServer.Settings settings)
+        {
+            settings = DiaryServer.Settings.Load(Path.Combine(AppContext.BaseDirectory, "settings.json"));
+            settings.Port = FreePort();
+            var server = new DiaryServer.Server(settings, output);
+            server.Start();
+            return server;
+        }
 
         /// <summary>A loopback port that nothing listens on.</summary>
         public static int FreePort()
