@@ -74,9 +74,9 @@ namespace Dev.Common.Android.Helpers
                 if (exit)
                     Application.Current.Quit();
             }
-            catch (System.Exception bt)
+            catch (System.Exception e)
             {
-                LogHelper.Instance.Log(bt, nameof(ShowError));
+                LogHelper.Instance.Log(e, nameof(ShowError));
             }
         }
     }

@@ -12,11 +12,11 @@ namespace Dev.YT.YTDiary.Converters
             ColorConverter converter = new ColorConverter();
             // The parameter must be "trueColor:falseColor". Both sides are parsed by
             // System.Drawing.ColorConverter, so a System.Drawing.Color is returned.
-            var test = (parameter as string).Split(':');
+            var colors = (parameter as string).Split(':');
             if ((bool)value)
-                return converter.ConvertFromString(test[0]);
+                return converter.ConvertFromString(colors[0]);
             else
-                return converter.ConvertFromString(test[1]);
+                return converter.ConvertFromString(colors[1]);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

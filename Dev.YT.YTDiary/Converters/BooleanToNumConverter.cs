@@ -11,11 +11,11 @@ namespace Dev.YT.YTDiary.Converters
 
             // The parameter is "trueValue:falseValue", for example "1:0.5". Each side is parsed as
             // a double using the current culture.
-            var test = (parameter as string).Split(':');
+            var values = (parameter as string).Split(':');
             if ((bool)value)
-                return double.Parse(test[0]);
+                return double.Parse(values[0]);
             else
-                return double.Parse(test[1]);
+                return double.Parse(values[1]);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

@@ -9,8 +9,8 @@ namespace Dev.YT.YTDiary.Converters
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // The parameter is "textIfTrue:textIfFalse". Any text after a second colon is dropped.
-            var test = (parameter as string).Split(':');
-            return (bool)value ? test[0] : test[1];
+            var texts = (parameter as string).Split(':');
+            return (bool)value ? texts[0] : texts[1];
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

@@ -9,21 +9,21 @@ namespace Dev.YT.YTDiary.Converters
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            var nul = parameter as string;
+            var tips = parameter as string;
             // The parameter "mine:others" is split at the first colon, so it must contain one. The
             // others part may itself contain colons.
-            var splot = nul.IndexOf(':');
+            var colon = tips.IndexOf(':');
             // A user must be logged in. An empty side of the parameter yields an empty string.
             if ((int)value == UserHelper.LogInUser.ID)
             {
-                if (splot == 0) return string.Empty;
-                else return nul.Substring(0, splot);
+                if (colon == 0) return string.Empty;
+                else return tips.Substring(0, colon);
             }
             else
             {
-                if (splot == nul.Length - 1)
+                if (colon == tips.Length - 1)
                     return string.Empty;
-                else return nul.Substring(splot + 1, nul.Length - splot - 1);
+                else return tips.Substring(colon + 1, tips.Length - colon - 1);
             }
         }
 

@@ -35,9 +35,9 @@ namespace Dev.YT.YTDiary.Helpers
             get 
             {
                 if (string.IsNullOrEmpty(key)) throw new Exception("键不能为空");
-                var x = _sqliteConnection.Find<Dev.Common.Models.SettingItem>(key);
-                if (x == null) return "";
-                else return x.Value;
+                var item = _sqliteConnection.Find<Dev.Common.Models.SettingItem>(key);
+                if (item == null) return "";
+                else return item.Value;
             }   
             set 
             {

@@ -9,7 +9,7 @@ namespace Dev.YT.YTDiary.ViewModels
         /// Cached in a static field so the server is asked at most once per process; every later
         /// AboutViewModel reuses the fetched version.
         /// </summary>
-        private static string _haveGetVersion = null;
+        private static string _serverVersion = null;
 
         private string _version = App.MainActivity.PackageManager.GetPackageInfo(App.MainActivity.PackageName, 0).VersionName;
         public string Version
@@ -36,7 +36,7 @@ namespace Dev.YT.YTDiary.ViewModels
         /// </summary>
         public async void Init()
         {
-            if (!string.IsNullOrEmpty(_haveGetVersion))
+            if (!string.IsNullOrEmpty(_serverVersion))
             {
                 CompareVersion();
                 return;
@@ -44,13 +44,13 @@ namespace Dev.YT.YTDiary.ViewModels
 
             // On a failed request nothing is cached, so the next AboutViewModel tries again and
             // NewVersion stays false.
-            var r = await CommonApi.GetVersion(AppName.Diary, Platform.Android);
-            if (!r.Success)
+            var result = await CommonApi.GetVersion(AppName.Diary, Platform.Android);
+            if (!result.Success)
             {
                 return;
             }
 
-            _haveGetVersion = r.Value.CurVersion;
+            _serverVersion = result.Value.CurVersion;
             CompareVersion();
         }
 
@@ -58,7 +58,7 @@ namespace Dev.YT.YTDiary.ViewModels
         {
             // True only when the server version is strictly greater than the installed
             // VersionName.
-            NewVersion = Dev.Common.Models.Version.Compare(_haveGetVersion, Version) > 0;
+            NewVersion = Dev.Common.Models.Version.Compare(_serverVersion, Version) > 0;
         }
     }
 

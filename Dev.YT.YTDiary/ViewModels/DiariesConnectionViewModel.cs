@@ -298,13 +298,13 @@ namespace Dev.YT.YTDiary.ViewModels
                 count = _pageSize;
             }
 
-            var r = await DiaryApi.GetConnectionDiaries(AnotherID, _timeIndex, count);
-            if (!r.Success)
+            var result = await DiaryApi.GetConnectionDiaries(AnotherID, _timeIndex, count);
+            if (!result.Success)
             {
                 throw new Exception();
             }
 
-            var items = r.Value;
+            var items = result.Value;
             if (items.Count > 0)
             {
                 using (var db = new SQLiteDiariesHelper())

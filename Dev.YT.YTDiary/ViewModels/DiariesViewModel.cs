@@ -102,10 +102,10 @@ namespace Dev.YT.YTDiary.ViewModels
             }
             else
             {
-                var accept = NotifyDiarys.Where(diary => diary.Diary.ID == newDiary.ID);
-                if (accept.Count() > 0)
+                var existing = NotifyDiarys.Where(diary => diary.Diary.ID == newDiary.ID);
+                if (existing.Count() > 0)
                 {
-                    accept.First().Fill(newDiary);
+                    existing.First().Fill(newDiary);
                 }
                 else if (NotifyDiarys.Where(diary => diary.Diary.Time < newDiary.Time).Count() > 0)
                 {

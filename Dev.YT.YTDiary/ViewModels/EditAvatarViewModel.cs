@@ -90,8 +90,8 @@ namespace Dev.YT.YTDiary.ViewModels
                 }
 
 
-                var r = await UserApi.ChangeHeadImage(bytes);
-                if (!r)
+                var changed = await UserApi.ChangeHeadImage(bytes);
+                if (!changed)
                 {
                     throw new Exception();
                 }

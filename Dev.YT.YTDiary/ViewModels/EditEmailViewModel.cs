@@ -103,8 +103,8 @@ namespace Dev.YT.YTDiary.ViewModels
 
                 if (existUser.Value)
                 {
-                    var r = await Application.Current.MainPage.DisplayAlert("发送失败", "该邮箱已注册，是否登录该账号？", "确定", "取消");
-                    if (r)
+                    var login = await Application.Current.MainPage.DisplayAlert("发送失败", "该邮箱已注册，是否登录该账号？", "确定", "取消");
+                    if (login)
                     {
                         // Replaces the whole page stack with the login page for the existing
                         // account.
@@ -130,7 +130,7 @@ namespace Dev.YT.YTDiary.ViewModels
                     Enabled = true,
                     Interval = 1000
                 };
-                timer.Elapsed += (object ee, ElapsedEventArgs a) => Device.BeginInvokeOnMainThread(() =>
+                timer.Elapsed += (sender, e) => Device.BeginInvokeOnMainThread(() =>
                 {
                     if (TimeSecond <= 0)
                     {

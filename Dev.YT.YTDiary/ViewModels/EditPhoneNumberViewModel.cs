@@ -134,7 +134,7 @@ namespace Dev.YT.YTDiary.ViewModels
                                     Enabled = true,
                                     Interval = 1000
                                 };
-                                timer.Elapsed += (object e, ElapsedEventArgs a) => Device.BeginInvokeOnMainThread(() =>
+                                timer.Elapsed += (sender, e) => Device.BeginInvokeOnMainThread(() =>
                                 {
                                     if (TimeSecond <= 0)
                                     {

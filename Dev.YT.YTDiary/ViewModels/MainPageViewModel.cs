@@ -51,13 +51,13 @@ namespace Dev.YT.YTDiary.ViewModels
                     {
                     }
 
-                    var updateresult = await DiaryApi.MustUpdate("Android");
-                    if (!updateresult.Success)
+                    var mustUpdateResult = await DiaryApi.MustUpdate("Android");
+                    if (!mustUpdateResult.Success)
                     {
-                        throw new Exception(updateresult.Message);
+                        throw new Exception(mustUpdateResult.Message);
                     }
 
-                    if (updateresult.Value)
+                    if (mustUpdateResult.Value)
                     {
                         if (await PopupHelper.ShowDialog("为了保证您的数据安全，请更新客户端", "更新软件", "退出", "更新"))
                         {

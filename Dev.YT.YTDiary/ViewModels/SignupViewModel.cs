@@ -20,7 +20,7 @@ namespace Dev.YT.YTDiary.ViewModels {
         private string _account = string.Empty;
         private string _password = string.Empty;
         private string _code = "";
-        private string _recomment = string.Empty;
+        private string _recommend = string.Empty;
         private string _acceptAccount;
         public bool _isSignup;
         private bool _isBusy;
@@ -81,9 +81,9 @@ namespace Dev.YT.YTDiary.ViewModels {
         }
 
         public string Recommend {
-            get { return _recomment; }
+            get { return _recommend; }
             set {
-                Set(ref _recomment, value);
+                Set(ref _recommend, value);
             }
         }
 
@@ -183,9 +183,9 @@ namespace Dev.YT.YTDiary.ViewModels {
         }
 
         private async Task ExistUser(bool isEmail) {
-            bool yes = await PopupHelper.ShowDialog(
+            bool login = await PopupHelper.ShowDialog(
                     "该" + (isEmail ? "邮箱" : "手机号") + "已注册，" + "是否登录该账号？", "发送失败", "取消", "登录");
-            if (!yes) {
+            if (!login) {
                 return;
             }
             //返回登录页
@@ -227,7 +227,7 @@ namespace Dev.YT.YTDiary.ViewModels {
             Timer timer = new Timer();
             timer.Enabled = true;
             timer.Interval = 1000;
-            timer.Elapsed += (ee, a) => Xamarin.Forms.Device.BeginInvokeOnMainThread(() => {
+            timer.Elapsed += (sender, e) => Xamarin.Forms.Device.BeginInvokeOnMainThread(() => {
                 if (TimeSecond <= 0) {
                     timer.Stop();
                     return;

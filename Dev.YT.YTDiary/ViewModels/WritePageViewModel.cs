@@ -196,17 +196,17 @@ namespace Dev.YT.YTDiary.ViewModels
         /// <summary>
         /// 是否使用Markdown
         /// </summary>
-        private bool _userMarkdown = false;
+        private bool _useMarkdown = false;
 
         /// <summary>
         /// 是否使用Markdown
         /// </summary>
         public bool UseMarkdown
         {
-            get { return _userMarkdown; }
+            get { return _useMarkdown; }
             set
             {
-                Set(ref _userMarkdown, value);
+                Set(ref _useMarkdown, value);
                 // Conversion runs before CalcShowHtml so the HTML is current by the time the HTML
                 // view is shown.
                 TransMarkdown();
@@ -418,8 +418,8 @@ namespace Dev.YT.YTDiary.ViewModels
             {
                 try
                 {
-                    GeolocationRequest gr = new GeolocationRequest(GeolocationAccuracy.Medium);
-                    Location location = await Geolocation.GetLocationAsync(gr);
+                    GeolocationRequest request = new GeolocationRequest(GeolocationAccuracy.Medium);
+                    Location location = await Geolocation.GetLocationAsync(request);
                     // A null location is treated like any other failure and reaches the generic
                     // message.
                     if (location != null)
@@ -439,15 +439,15 @@ namespace Dev.YT.YTDiary.ViewModels
                         throw new Exception();
                     }
                 }
-                catch (FeatureNotSupportedException fnsEx)
+                catch (FeatureNotSupportedException)
                 {
                     await Application.Current.MainPage.DisplayAlert("获取失败", "不支持获取位置。", "关闭");
                 }
-                catch (PermissionException pEx)
+                catch (PermissionException)
                 {
                     await Application.Current.MainPage.DisplayAlert("获取失败", "未获得定位权限。", "关闭");
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     await Application.Current.MainPage.DisplayAlert("获取失败", "获取失败。" , "关闭");
                 }
@@ -536,8 +536,8 @@ namespace Dev.YT.YTDiary.ViewModels
             {
                 try
                 {
-                    GeolocationRequest gr = new GeolocationRequest(GeolocationAccuracy.Medium);
-                    Location location = await Geolocation.GetLocationAsync(gr);
+                    GeolocationRequest request = new GeolocationRequest(GeolocationAccuracy.Medium);
+                    Location location = await Geolocation.GetLocationAsync(request);
                     if (location != null)
                     {
                         ApiResult<string> apiResult = await DiaryApi.GetLocation(location.Longitude, location.Latitude);
@@ -553,15 +553,15 @@ namespace Dev.YT.YTDiary.ViewModels
                         throw new Exception();
                     }
                 }
-                catch (FeatureNotSupportedException fnsEx)
+                catch (FeatureNotSupportedException)
                 {
                     await Application.Current.MainPage.DisplayAlert("获取失败", "不支持获取位置。", "关闭");
                 }
-                catch (PermissionException pEx)
+                catch (PermissionException)
                 {
                     await Application.Current.MainPage.DisplayAlert("获取失败", "未获得定位权限。", "关闭");
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     await Application.Current.MainPage.DisplayAlert("获取失败", "获取失败。" , "关闭");
                 }
@@ -701,9 +701,9 @@ namespace Dev.YT.YTDiary.ViewModels
                 //设置新日记的ID
                 newDiary.ID = addOrEditDiary.Value;
                 //更新本地数据库
-                using (SQLiteDiariesHelper sQLiteHelper = new SQLiteDiariesHelper())
+                using (SQLiteDiariesHelper sqliteHelper = new SQLiteDiariesHelper())
                 {
-                    sQLiteHelper.InsertOrReplace(newDiary);
+                    sqliteHelper.InsertOrReplace(newDiary);
                 }
                 //完成写日记发送消息
                 _hasSaved = true;
@@ -735,9 +735,9 @@ namespace Dev.YT.YTDiary.ViewModels
                 ApiResult<Diary> apiResult = await DiaryApi.GetDiary(time);
                 if (apiResult.Success)
                 {
-                    using (SQLiteDiariesHelper sQLiteHelper = new SQLiteDiariesHelper())
+                    using (SQLiteDiariesHelper sqliteHelper = new SQLiteDiariesHelper())
                     {
-                        sQLiteHelper.InsertOrReplace(apiResult.Value);
+                        sqliteHelper.InsertOrReplace(apiResult.Value);
                     }
                     SetDiary(new NotifyDiary(apiResult.Value));
                     return;
@@ -799,9 +799,9 @@ namespace Dev.YT.YTDiary.ViewModels
                         throw new Exception(deleteResult.Message);
                     }
                     //删除本地的
-                    using (SQLiteDiariesHelper sQLiteDiariesHelper = new SQLiteDiariesHelper())
+                    using (SQLiteDiariesHelper sqliteHelper = new SQLiteDiariesHelper())
                     {
-                        sQLiteDiariesHelper.Delete(DiaryID);
+                        sqliteHelper.Delete(DiaryID);
                     }
                 }
                 //通知详情页PopAsync
