@@ -13,7 +13,7 @@ namespace Dev.Common.Android.Helpers
         /// The log file sits in app-local storage and is named after the app, so each app using
         /// this helper keeps its own file.
         /// </summary>
-        static readonly string _path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), AppInfo.Name + ".log1");
+        static readonly string _path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), AppInfo.Name + Constant.LogExtendName);
         public static LogHelper Instance = new LogHelper();
         private LogHelper() : base(_path)
         {
@@ -46,7 +46,7 @@ namespace Dev.Common.Android.Helpers
             Log(new Exception("空"), detail);
         }
 
-        public async System.Threading.Tasks.Task Export()
+        public async Task Export()
         {
             // With no log file yet, there is nothing to share and the share sheet is not opened.
             if (!File.Exists(_path)) return;

@@ -19,8 +19,7 @@ namespace Dev.YT.Common.Api
             using var response = await client.PostAsync(url, new StringContent(postData ?? "", Encoding.UTF8, "application/json"));
             if (response.IsSuccessStatusCode)
             {
-                var result = await response.Content.ReadAsStringAsync();
-                return result;
+                return await response.Content.ReadAsStringAsync();
             }
             return null;
         }
@@ -33,8 +32,7 @@ namespace Dev.YT.Common.Api
             using var response = await client.GetAsync(url);
             if (response.IsSuccessStatusCode)
             {
-                var result = await response.Content.ReadAsStringAsync();
-                return result;
+                return await response.Content.ReadAsStringAsync();
             }
             return null;
         }

@@ -67,8 +67,7 @@ namespace Dev.YT.YTDiary.Helpers
                 {
                     // If PKCS7 unpadding fails, the same bytes are decrypted with zero padding and
                     // trailing NULs are trimmed, so such values still read back.
-                    var res = Encoding.UTF8.GetString(Cryptography.Aes.Byte2Byte(Convert.FromBase64String(pwTemp), Cryptography.OperationType.Decrypt, System.Security.Cryptography.PaddingMode.Zeros));
-                    return res.TrimEnd('\0');
+                    return Encoding.UTF8.GetString(Cryptography.Aes.Byte2Byte(Convert.FromBase64String(pwTemp), Cryptography.OperationType.Decrypt, System.Security.Cryptography.PaddingMode.Zeros)).TrimEnd('\0');
                 }
             }
             set

@@ -7,6 +7,7 @@ using Dev.YT.YTDiary.ViewModels.MetaData;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using System.Windows.Input;
@@ -209,7 +210,7 @@ namespace Dev.YT.YTDiary.ViewModels
             try
             {
                 var timeIndex = _timeIndex;
-                var items = default(System.Collections.Generic.List<Diary>);
+                List<Diary> items;
 
                 // The cursor is inside the cached range, so the page is read locally and the
                 // server is asked only when the cache has nothing left.
@@ -284,13 +285,13 @@ namespace Dev.YT.YTDiary.ViewModels
         /// <summary>
         /// 需要自锁
         /// </summary>
-        private async Task<System.Collections.Generic.List<Diary>> GetDiariesFromServer(int count = -1)
+        private async Task<List<Diary>> GetDiariesFromServer(int count = -1)
         {
             // Once the server returns a short page, it is not asked again until a refresh or a
             // closed connection sets HasMoreSqlItems back to true.
             if (!HasMoreSqlItems)
             {
-                return new System.Collections.Generic.List<Diary>();
+                return new List<Diary>();
             }
 
             if (count == -1)

@@ -71,8 +71,7 @@ namespace Dev.YT.YTDiary.ViewModels {
                         // stops the same page from being pushed twice when the item is tapped
                         // while that page is open.
                         Page currentPage = App.CurrentPage.Navigation.NavigationStack[App.CurrentPage.Navigation.NavigationStack.Count - 1];
-                        Type type = typeof(UserInfo);
-                        if (currentPage.GetType() != type) {
+                        if (currentPage.GetType() != typeof(UserInfo)) {
                             App.CurrentPage.Navigation.PushAsync(new UserInfo());
                         }
                     });
@@ -91,8 +90,7 @@ namespace Dev.YT.YTDiary.ViewModels {
                         }
                         Messenger.Default.Send<object>(null, "CloseMenu");
                         Page currentPage = App.CurrentPage.Navigation.NavigationStack[App.CurrentPage.Navigation.NavigationStack.Count - 1];
-                        Type type = typeof(DiariesConnection);
-                        if (currentPage.GetType() != type) {
+                        if (currentPage.GetType() != typeof(DiariesConnection)) {
                             App.CurrentPage.Navigation.PushAsync(new DiariesConnection());
                         }
                     });
@@ -108,8 +106,7 @@ namespace Dev.YT.YTDiary.ViewModels {
                     _aboutCommand = new RelayCommand(() => {
                         Messenger.Default.Send<object>(null, "CloseMenu");
                         Page currentPage = App.CurrentPage.Navigation.NavigationStack[App.CurrentPage.Navigation.NavigationStack.Count - 1];
-                        Type type = typeof(AboutPage);
-                        if (currentPage.GetType() != type) {
+                        if (currentPage.GetType() != typeof(AboutPage)) {
                             App.CurrentPage.Navigation.PushAsync(new AboutPage());
                         }
                     });

@@ -310,8 +310,7 @@ namespace Dev.YT.YTDiary.ViewModels
                 return;
             }
             //返回前询问是否保存
-            bool hasEdited = HasEdited();
-            if (hasEdited)
+            if (HasEdited())
             {
                 bool answer = await Application.Current.MainPage.DisplayAlert("未保存", "检测到日记已修改但未保存，是否保存？", "保存", "不保存");
                 // Choosing "不保存" falls through and loads the new date, discarding the edits.
@@ -936,17 +935,14 @@ namespace Dev.YT.YTDiary.ViewModels
         /// </summary>
         public async void Back(Page page)
         {
-            bool hasEdited = HasEdited();
-            if (!hasEdited)
+            if (!HasEdited())
             {
                 return;
             }
             // Nothing to ask once the entry was deleted or saved on this page.
-            switch (true)
+            if (_hasDeleted || _hasSaved)
             {
-                case true when _hasDeleted:
-                case true when _hasSaved:
-                    return;
+                return;
             }
             bool answer = await Application.Current.MainPage.DisplayAlert("未保存", "检测到日记已修改但未保存，是否保存？", "保存", "不保存");
             if (answer)
