@@ -25,7 +25,7 @@ namespace Tests
         }
 
         [Fact]
-        public async Task A3_MaintenanceAndForcedUpdate()
+        public async Task MaintenanceAndForcedUpdate()
         {
             var account = await NewAccount();
             var saved = TestSetup.NewDataFolder();
@@ -60,7 +60,7 @@ namespace Tests
         }
 
         [Fact]
-        public async Task A4_SignUp()
+        public async Task SignUp()
         {
             var owner = await NewAccount();
             UserHelper.LogInUser = (await UserApi.LogIn(owner, "secret1")).Value;
@@ -104,7 +104,7 @@ namespace Tests
         }
 
         [Fact]
-        public async Task A5_ForgottenPassword()
+        public async Task ForgottenPassword()
         {
             var account = await NewAccount(TestSetup.NewPhone());
             IEnumerable<string> Forgot()
@@ -133,7 +133,7 @@ namespace Tests
         }
 
         [Fact]
-        public async Task A13_A14_MenuProfileAndLogOut()
+        public async Task MenuProfileAndLogOut()
         {
             var account = await NewAccount();
             var screen = TestSetup.RunApp(TestSetup.NewDataFolder(), LogIn(account).Concat(new[] { "menu", "tap 账号信息", "menu", "tap 账号信息", "back", "menu", "tap 平行时空", "back", "menu", "tap 关于", "back", "menu", "tap 账号信息", "tap 注销登录", "answer 确认" }));
@@ -155,7 +155,7 @@ namespace Tests
         }
 
         [Fact]
-        public async Task A15_EditName()
+        public async Task EditName()
         {
             var account = await NewAccount();
             var screen = TestSetup.RunApp(TestSetup.NewDataFolder(), LogIn(account).Concat(new[] { "menu", "tap 账号信息", "tap 昵称", "type 新昵称=", "tap 完成", "answer 确定", "type 新昵称=小红", "tap 完成", "back", "menu" }));
@@ -168,7 +168,7 @@ namespace Tests
         }
 
         [Fact]
-        public async Task A16_EditEmail()
+        public async Task EditEmail()
         {
             var account = await NewAccount();
             var taken = await NewAccount();
@@ -210,7 +210,7 @@ namespace Tests
         }
 
         [Fact]
-        public async Task A17_EditPhone()
+        public async Task EditPhone()
         {
             var account = await NewAccount();
             var phone = TestSetup.NewPhone();
@@ -252,7 +252,7 @@ namespace Tests
         }
 
         [Fact]
-        public async Task A18_EditPassword()
+        public async Task EditPassword()
         {
             var account = await NewAccount();
             var screen = TestSetup.RunApp(TestSetup.NewDataFolder(), LogIn(account).Concat(new[] { "menu", "tap 账号信息", "tap 更改密码",
@@ -266,7 +266,7 @@ namespace Tests
         }
 
         [Fact]
-        public async Task A19_EditAvatar()
+        public async Task EditAvatar()
         {
             var account = await NewAccount();
             var picked = System.IO.Path.Combine(TestSetup.NewDataFolder(), "photo.png");
@@ -296,7 +296,7 @@ namespace Tests
         }
 
         [Fact]
-        public async Task A20_A21_ShareDiaries()
+        public async Task ShareDiaries()
         {
             var mine = await NewAccount();
             var partner = await NewAccount(TestSetup.NewPhone());
@@ -358,7 +358,7 @@ namespace Tests
         }
 
         [Fact]
-        public async Task A22_About()
+        public async Task About()
         {
             var account = await NewAccount();
             var current = TestSetup.RunApp(TestSetup.NewDataFolder(), LogIn(account).Concat(new[] { "menu", "tap 关于" }));

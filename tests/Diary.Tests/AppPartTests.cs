@@ -16,7 +16,7 @@ namespace Tests
         static object Convert(Xamarin.Forms.IValueConverter converter, object value, object parameter = null) => converter.Convert(value, typeof(object), parameter, CultureInfo.InvariantCulture);
 
         [Fact]
-        public void L9_SettingHelper_KeepsValuesAndEncryptsThePassword()
+        public void SettingHelper_KeepsValuesAndEncryptsThePassword()
         {
             var settings = new SettingHelper();
             settings["Theme"] = "dark";

@@ -12,7 +12,7 @@ namespace Tests
         public AppStartTests() => _ = TestSetup.Server;
 
         [Fact]
-        public async Task A1_A2_LogInThenStartLoggedIn()
+        public async Task LogInThenStartLoggedIn()
         {
             var account = TestSetup.NewEmail();
             await ServerApiTests.SignUp(account, "secret1");

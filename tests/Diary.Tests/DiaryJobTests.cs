@@ -35,7 +35,7 @@ namespace Tests
         static int Rows(string screen) => screen.Split('\n').Count(line => line.StartsWith("#"));
 
         [Fact]
-        public async Task A6_ListPagesAcrossMonthAndYearStarts()
+        public async Task ListPagesAcrossMonthAndYearStarts()
         {
             // The first page ends on 1 March and the second on 1 January; the third is short.
             var days = new[] { 240320, 240318, 240316, 240314, 240312, 240310, 240308, 240306, 240304, 240301,
@@ -52,7 +52,7 @@ namespace Tests
         }
 
         [Fact]
-        public async Task A6_RefreshWhileAPageLoadsShowsTheFirstPage()
+        public async Task RefreshWhileAPageLoadsShowsTheFirstPage()
         {
             var days = new[] { 240312, 240311, 240310, 240309, 240308, 240307, 240306, 240305, 240304, 240303, 240302, 240301 };
             var logIn = await AccountWithDiaries(days);
@@ -66,7 +66,7 @@ namespace Tests
         }
 
         [Fact]
-        public async Task A7_A8_WriteReadAndEdit()
+        public async Task WriteReadAndEdit()
         {
             var logIn = await AccountWith(new Diary(240101) { Title = "d240101", DiaryContent = Encoding.UTF8.GetBytes("第一行\n第二行") }, new Diary(231231) { Title = "无字" });
             var screen = Run(logIn, "tap 新建", "type 日记标题=今天", "type 在这里输入日记内容=早上\\n晚上", "tap 保存",
@@ -83,7 +83,7 @@ namespace Tests
         }
 
         [Fact]
-        public async Task A8_OldRtfBodyReadsAsText()
+        public async Task OldRtfBodyReadsAsText()
         {
             var logIn = await AccountWith(new Diary(200101) { Title = "旧", DiaryContent = Encoding.UTF8.GetBytes(@"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\f0 First \b line\b0\par Second line\par}") });
             var screen = Run(logIn, "row 0");
@@ -95,7 +95,7 @@ namespace Tests
         }
 
         [Fact]
-        public async Task A9_ChangeDay()
+        public async Task ChangeDay()
         {
             var screen = Run(await AccountWithDiaries(240315, 240310), "row 0", "date 2099-01-01", "answer 关闭", "date 2009-12-31", "answer 关闭",
                 "date 2024-03-10", "date 2024-03-11", "tap 更多", "type 日记标题=新的一天", "date 2024-03-15", "answer 不保存");
@@ -110,7 +110,7 @@ namespace Tests
         }
 
         [Fact]
-        public async Task A10_A11_DeleteAndSaveOnLeaving()
+        public async Task DeleteAndSaveOnLeaving()
         {
             var screen = Run(await AccountWithDiaries(240315, 240310), "row 1", "tap 删除", "answer 点错了", "tap 删除", "answer 确认",
                 "row 0", "tap 编辑", "type 日记标题=改名", "back", "answer 保存", "refresh");
@@ -124,7 +124,7 @@ namespace Tests
         }
 
         [Fact]
-        public async Task A12_WeatherAndPlace()
+        public async Task WeatherAndPlace()
         {
             var logIn = await AccountWithDiaries();
             var none = Run(logIn, "tap 新建", "tap 更多", "tap 获取");
@@ -140,7 +140,7 @@ namespace Tests
         }
 
         [Fact]
-        public async Task A23_ErrorIsLoggedAndShared()
+        public async Task ErrorIsLoggedAndShared()
         {
             // A body the app cannot read: listing it fails in IncreaseDiaries, which reports through PopupHelper.ShowError.
             var logIn = await AccountWith(new Diary(240101) { Title = "坏的", DiaryContent = null });

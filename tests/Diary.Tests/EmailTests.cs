@@ -40,7 +40,7 @@ namespace Tests
         }
 
         [Fact]
-        public async Task L4_SendEmail_ReachesSmtpServer()
+        public async Task SendEmail_ReachesSmtpServer()
         {
             var listener = new TcpListener(IPAddress.Loopback, 25);
             listener.Start();

@@ -22,7 +22,7 @@ namespace Tests
         static string NewFile(string name) => Path.Combine(TestSetup.DataFolder, Guid.NewGuid().ToString("N") + name);
 
         [Fact]
-        public void L1_Aes_RoundTrips_WithDefaultAndGivenKey()
+        public void Aes_RoundTrips_WithDefaultAndGivenKey()
         {
             var data = Encoding.UTF8.GetBytes("日记 diary 123");
             var encrypted = Aes.Byte2Byte(data, OperationType.Encrypt);
@@ -38,7 +38,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L2_VersionCompare_OrdersAndRejectsBadInput()
+        public void VersionCompare_OrdersAndRejectsBadInput()
         {
             Assert.Equal(1, Dev.Common.Models.Version.Compare("1.10.0", "1.9.9"));
             Assert.Equal(-1, Dev.Common.Models.Version.Compare("1.2.3", "1.2.4"));
@@ -49,7 +49,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L3_LogHelper_StoresExceptionRow()
+        public void LogHelper_StoresExceptionRow()
         {
             var path = NewFile(Dev.Common.Constant.LogExtendName);
             new LogHelper(path).Log(new ExceptionType { Exception = "boom", Detail = "here", Time = new DateTime(2024, 3, 1) });
@@ -60,7 +60,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L7_DiariesCache_PagesAcrossMonthAndYear()
+        public void DiariesCache_PagesAcrossMonthAndYear()
         {
             using var db = new DiariesHelper(NewFile(".db"));
             Assert.Equal(-1, db.GetLastTime(5));
@@ -85,7 +85,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L7_TimeFormate_ConvertsBothWays()
+        public void TimeFormate_ConvertsBothWays()
         {
             Assert.Equal(new DateTime(2024, 2, 29), TimeFormateHelper.GetDateTime(240229));
             Assert.Equal(240301, TimeFormateHelper.GetTime(new DateTime(2024, 3, 1)));
@@ -95,7 +95,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L8_UserHelper_Rules()
+        public void UserHelper_Rules()
         {
             Assert.True(UserHelper.IsEmail("a.b@mail.example"));
             Assert.False(UserHelper.IsEmail("13800000000"));

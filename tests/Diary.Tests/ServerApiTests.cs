@@ -24,7 +24,7 @@ namespace Tests
         }
 
         [Fact]
-        public async Task L5_SignUpAndLogIn()
+        public async Task SignUpAndLogIn()
         {
             var email = TestSetup.NewEmail();
             Assert.False((await UserApi.ExistUser(email)).Value);
@@ -53,7 +53,7 @@ namespace Tests
         }
 
         [Fact]
-        public async Task L5_ProfileChanges()
+        public async Task ProfileChanges()
         {
             var user = await SignUp(TestSetup.NewEmail());
             Assert.True(await UserApi.ChangeUserName("小明"));
@@ -89,7 +89,7 @@ namespace Tests
         }
 
         [Fact]
-        public async Task L5_CommonCallsAndBilling()
+        public async Task CommonCallsAndBilling()
         {
             await SignUp(TestSetup.NewEmail());
             Assert.Matches("^[0-9a-f]{32}$", await CommonApi.GetToken());
@@ -114,7 +114,7 @@ namespace Tests
         }
 
         [Fact]
-        public async Task L6_Diaries()
+        public async Task Diaries()
         {
             var user = await SignUp(TestSetup.NewEmail());
             foreach (var day in new[] { 231231, 240101, 240229, 240301 })
@@ -140,7 +140,7 @@ namespace Tests
         }
 
         [Fact]
-        public async Task L6_WeatherPlaceAndVersions()
+        public async Task WeatherPlaceAndVersions()
         {
             Assert.Equal((await DiaryApi.GetWeather(121.47, 31.23)).Value, (await DiaryApi.GetWeather(121.47, 31.23)).Value);
             Assert.Equal("北纬31.23° 东经121.47°", (await DiaryApi.GetLocation(121.47, 31.23)).Value);
@@ -152,7 +152,7 @@ namespace Tests
         }
 
         [Fact]
-        public async Task L6_Connections()
+        public async Task Connections()
         {
             var a = TestSetup.NewEmail();
             var b = TestSetup.NewPhone();
